@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Trigger that completes its floor on first contact and then disables itself.
+/// </summary>
+public class FloorCompleter : MonoBehaviour
+{
+    [Header("Editor filled values")]
+    public Floor Floor;
+
+    private void OnTriggerEnter(Collider other)
+    {
+        Floor.Complete();
+        gameObject.SetActive(false);
+    }
+}

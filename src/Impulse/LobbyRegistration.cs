@@ -1,0 +1,23 @@
+using UnityEngine;
+
+namespace Impulse
+{
+	public class LobbyRegistration : MonoBehaviour
+	{
+		[Header("Editor filled values")]
+		public ImpulseEvents ImpulseEvents;
+
+		public void Register(Ball ball)
+		{
+			Register(ball.Physics);
+		}
+
+		/// <summary>
+		/// ImpulseEvents moves its subscriptions to this ball on its next Update.
+		/// </summary>
+		public void Register(BallPhysics ballPhysics)
+		{
+			ImpulseEvents.Ball = ballPhysics;
+		}
+	}
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+using UnityEngine.Monetization;
+
+public class MonetizationInitializer : MonoBehaviour
+{
+    /// <summary>
+    /// Static and true by default, so ShowAd and the manager count as supported until Start runs on
+    /// an unsupported platform.
+    /// </summary>
+    public static bool Supported = true;
+
+    [Header("Editor filled values")]
+    public string GooglePlayStoreGameId = "1234567";
+    public string AppleAppStoreGameId = "1234567";
+    public bool TestMode = true;
+
+    [Header("For watching purposes")]
+    public string GameId = "1234567";
+
+    private void Start()
+    {
+        // Decide game ID via platform
+        if (Application.platform == RuntimePlatform.Android)
+        {
+            GameId = GooglePlayStoreGameId;
+        }
+        else if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            GameId = AppleAppStoreGameId;
+        }
+        else if (!Application.isEditor)
+        {
+            // Some other platform?
+            Supported = false;
+        }
+
+        if (Supported)
+        {
+            // Initialize monetization
+            Monetization.Initialize(GameId, TestMode);
+        }
+    }
+}

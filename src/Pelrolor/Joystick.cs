@@ -1,0 +1,38 @@
+using UnityEngine;
+using TMPro;
+
+namespace Pelrolor
+{
+    public static class Joystick
+    {
+        public static float GetInput()
+        {
+            float input = 0;
+            bool touched = (Input.touchCount > 0);
+            bool mouseDown = Input.GetMouseButton(0);
+            if (touched || mouseDown)
+            {
+                float touchPosition = 0;
+                if (touched) touchPosition = Input.GetTouch(0).position.x;
+                if (mouseDown) touchPosition = Input.mousePosition.x;
+                float touchPosition01 = touchPosition / Screen.width;
+                
+                float deadZone = Deadzone;
+                float halfDeadZone = deadZone / 2;
+                float zoneInput = ActiveZone;
+                float halfZoneInput = zoneInput / 2;
+                float anchor = Anchor;
+                float offset = touchPosition01 - anchor;
+                if (Mathf.Abs(offset) > halfDeadZone)
+                {
+                    input = Mathf.Clamp((offset - Mathf.Sign(offset) * halfDeadZone) / (halfZoneInput - halfDeadZone), -1, 1);
+                }
+            }
+            return input;
+        }
+
+        public static float Deadzone = 0.1f;
+        public static float ActiveZone = 0.6f;
+        public static float Anchor = 0.5f;
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class RendererNoiseMaterial : MonoBehaviour
+{
+    [Header("Editor filled values")]
+    public Renderer Renderer;
+    public int MaterialIndex;
+
+    /// <summary>
+    /// The existing block is read first so that values set elsewhere are kept. The matrix is
+    /// captured once, so later movement is not reflected.
+    /// </summary>
+    private void Start()
+    {
+        // Get existing block
+        var propertyBlock = new MaterialPropertyBlock();
+        Renderer.GetPropertyBlock(propertyBlock);
+
+        // Set value
+        NoiseMaterialHelper.SetNoiseMatrix(propertyBlock, Renderer.transform);
+
+        // Set block back
+        Renderer.SetPropertyBlock(propertyBlock);
+    }
+}
