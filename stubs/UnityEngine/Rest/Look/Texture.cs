@@ -1,0 +1,35 @@
+// Stand-in for the game engine (no engine runs here): textures and render textures, sizes only.
+namespace UnityEngine
+{
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
+
+    public class Texture : Object
+    {
+        protected Texture() { }
+
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public class RenderTexture : Texture
+    {
+        [System.NonSerialized] bool created;
+
+        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+        {
+            this.width = width;
+            this.height = height;
+            this.depth = depth;
+            this.format = format;
+        }
+
+        public int depth { get; set; }
+        public RenderTextureFormat format { get; set; }
+
+        public bool Create() { created = true; return true; }
+        public void Release() { created = false; }
+        public bool IsCreated() { return created; }
+    }
+}

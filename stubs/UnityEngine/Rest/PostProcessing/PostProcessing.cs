@@ -1,0 +1,104 @@
+// Stand-in for the game engine (no engine runs here): the post-processing package's profile, effect settings, parameters and layer, as stores of values.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Rendering.PostProcessing
+{
+    [Serializable]
+    public abstract class ParameterOverride
+    {
+        public bool overrideState;
+    }
+
+    [Serializable]
+    public class ParameterOverride<T> : ParameterOverride
+    {
+        public T value;
+
+        public ParameterOverride() : this(default(T), false) { }
+        public ParameterOverride(T value) : this(value, false) { }
+        public ParameterOverride(T value, bool overrideState) { this.value = value; this.overrideState = overrideState; }
+
+        public void Override(T x) { overrideState = true; value = x; }
+
+        public static implicit operator T(ParameterOverride<T> prop) { return prop.value; }
+    }
+
+    [Serializable] public sealed class FloatParameter : ParameterOverride<float> { }
+    [Serializable] public sealed class BoolParameter : ParameterOverride<bool> { }
+    [Serializable] public sealed class ColorParameter : ParameterOverride<Color> { }
+
+    [Serializable]
+    public class PostProcessEffectSettings : ScriptableObject
+    {
+        public bool active = true;
+        public BoolParameter enabled = new BoolParameter { overrideState = true, value = false };
+    }
+
+    [Serializable]
+    public sealed class Bloom : PostProcessEffectSettings
+    {
+        public FloatParameter intensity = new FloatParameter { value = 0f };
+        public FloatParameter threshold = new FloatParameter { value = 1f };
+    }
+
+    [Serializable]
+    public sealed class Vignette : PostProcessEffectSettings
+    {
+        public ColorParameter color = new ColorParameter { value = Color.black };
+        public FloatParameter intensity = new FloatParameter { value = 0f };
+    }
+
+    public sealed class PostProcessProfile : ScriptableObject
+    {
+        public List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
+
+        // A new effect is named after its type and starts enabled.
+        public T AddSettings<T>() where T : PostProcessEffectSettings { return (T)AddSettings(typeof(T)); }
+
+        public PostProcessEffectSettings AddSettings(Type type)
+        {
+            if (HasSettings(type))
+                throw new InvalidOperationException("Effect already exists in the stack");
+            var effect = (PostProcessEffectSettings)Activator.CreateInstance(type);
+            effect.name = type.Name;
+            effect.enabled.value = true;
+            settings.Add(effect);
+            return effect;
+        }
+
+        public PostProcessEffectSettings AddSettings(PostProcessEffectSettings effect)
+        {
+            if (HasSettings(effect.GetType()))
+                throw new InvalidOperationException("Effect already exists in the stack");
+            settings.Add(effect);
+            return effect;
+        }
+
+        public bool HasSettings<T>() where T : PostProcessEffectSettings { return HasSettings(typeof(T)); }
+
+        public bool HasSettings(Type type)
+        {
+            foreach (var setting in settings)
+                if (setting.GetType() == type)
+                    return true;
+            return false;
+        }
+
+        public T GetSetting<T>() where T : PostProcessEffectSettings
+        {
+            foreach (var setting in settings)
+                if (setting is T found)
+                    return found;
+            return null;
+        }
+    }
+
+    [RequireComponent(typeof(Camera))]
+    public sealed class PostProcessLayer : MonoBehaviour
+    {
+        public enum Antialiasing { None, FastApproximateAntialiasing, SubpixelMorphologicalAntialiasing, TemporalAntialiasing }
+
+        public Antialiasing antialiasingMode = Antialiasing.None;
+    }
+}
