@@ -42,8 +42,8 @@ public class UiBallMenu : MonoBehaviour
         }
         BallsDataManager = BallsDataManager.Instance;
 
-        DefaultBallItems = DefaultContainer.GetComponentsInChildren<UiBallSelectionItem>();
-        ProgressBallItems = ProgressContainer.GetComponentsInChildren<UiBallSelectionItem>();
+        DefaultBallItems = DefaultContainer.GetComponentsInChildren<UiBallSelectionItem>(true);
+        ProgressBallItems = ProgressContainer.GetComponentsInChildren<UiBallSelectionItem>(true);
 
         Initialized = true;
     }

@@ -1,6 +1,7 @@
 // Stand-in for the game engine (no engine runs here): the host's side, which does the engine's part of loading scenes,
 // running frames and feeding a phone's input. Used by example/ and the tests.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -57,22 +58,31 @@ namespace UnityEngine
         // types and of this stand-in set back to their initial values.
         public static void Reset()
         {
+            foreach (GameObject go in Engine.allObjects)
+            {
+                go.destroyed = true;
+                go.components.ForEach(c => c.destroyed = true);
+            }
             Assembly engine = typeof(Object).Assembly;
-            var assemblies = AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => a == engine || a.GetReferencedAssemblies().Any(r => r.Name == engine.GetName().Name) && a.GetName().Name == "Game");
-            foreach (Assembly assembly in assemblies.OrderBy(a => a == engine ? 0 : 1))
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Game").Prepend(engine);
+            var types = new HashSet<Type>();
+            foreach (Assembly assembly in assemblies)
                 foreach (Type type in assembly.GetTypes())
-                    ResetStatics(type);
+                    for (Type t = type; t != null && (t.Assembly == assembly || t.Assembly == engine); t = t.BaseType)
+                        if (!t.IsGenericTypeDefinition && types.Add(t))
+                            ResetStatics(t);
         }
 
-        static void ResetStatics(Type type)
+        static unsafe void ResetStatics(Type type)
         {
-            if (type.IsGenericTypeDefinition || type.Name.StartsWith("<PrivateImplementationDetails>") || type == typeof(EngineHost))
+            if (type.Name.StartsWith("<PrivateImplementationDetails>") || type == typeof(EngineHost))
                 return;
             foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (!f.IsLiteral && !f.IsInitOnly)
                     f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            type.TypeInitializer?.Invoke(null, null);
+            // The type initializer is called directly, as reflection will not run it a second time.
+            if (type.TypeInitializer != null && !type.IsGenericType)
+                ((delegate*<void>)type.TypeInitializer.MethodHandle.GetFunctionPointer())();
         }
     }
 }
