@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using Pelrolor;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Rendering.PostProcessing;
@@ -265,8 +263,11 @@ namespace Example
             GameObject root = new GameObject(name);
             root.tag = "Player";
 
+            // The ball only moves up and down; the tower turns under it.
             Rigidbody body = root.AddComponent<Rigidbody>();
             body.mass = 1f;
+            body.constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionZ
+                | RigidbodyConstraints.FreezeRotation;
             SphereCollider sphere = root.AddComponent<SphereCollider>();
             sphere.radius = 0.25f;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using Pelrolor;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -226,18 +225,47 @@ namespace Example
 
         // UI -----------------------------------------------------------------------------------
 
+        /// <summary>
+        /// The T on the active object NAME: GameObject.Find's object if it has one, else the first
+        /// active object of that name that has (names repeat across scenes: the Settings manager and
+        /// the lobby's Settings button).
+        /// </summary>
+        static T FindActive<T>(string name) where T : Component
+        {
+            GameObject go = GameObject.Find(name);
+            T found = go == null ? null : go.GetComponent<T>();
+            if (found != null)
+            {
+                return found;
+            }
+            foreach (string sceneName in SceneOrder)
+            {
+                Scene scene = SceneManager.GetSceneByName(sceneName);
+                if (!scene.isLoaded)
+                {
+                    continue;
+                }
+                foreach (GameObject root in scene.GetRootGameObjects())
+                {
+                    foreach (T component in root.GetComponentsInChildren<T>())
+                    {
+                        if (component.gameObject.name == name)
+                        {
+                            return component;
+                        }
+                    }
+                }
+            }
+            return null;
+        }
+
         /// <summary>Invokes the Button on the active object NAME if it is interactable, then runs a frame.</summary>
         string Click(string name)
         {
-            GameObject go = GameObject.Find(name);
-            if (go == null)
-            {
-                return "error: no active object '" + name + "'";
-            }
-            Button button = go.GetComponent<Button>();
+            Button button = FindActive<Button>(name);
             if (button == null)
             {
-                return "error: '" + name + "' has no Button";
+                return "error: no active Button '" + name + "'";
             }
             if (button.IsInteractable() && button.isActiveAndEnabled)
             {
@@ -249,8 +277,7 @@ namespace Example
 
         string Slide(string name, float value)
         {
-            GameObject go = GameObject.Find(name);
-            Slider slider = go == null ? null : go.GetComponent<Slider>();
+            Slider slider = FindActive<Slider>(name);
             if (slider == null)
             {
                 return "error: no active Slider '" + name + "'";
@@ -262,8 +289,7 @@ namespace Example
 
         string Type(string name, string text)
         {
-            GameObject go = GameObject.Find(name);
-            InputField field = go == null ? null : go.GetComponent<InputField>();
+            InputField field = FindActive<InputField>(name);
             if (field == null)
             {
                 return "error: no active InputField '" + name + "'";

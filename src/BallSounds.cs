@@ -258,7 +258,7 @@ public class BallSounds : MonoBehaviour
 			}
 		}
 
-		if (Tower.SceneInstance.Completed)
+		if (Tower.SceneInstance != null && Tower.SceneInstance.Completed)
 		{
 			LevelEndPitchVolume = true;
 			LevelStartPitchVolume = false;

@@ -50,7 +50,8 @@ namespace UnityEngine
         {
             Type type = original.GetType();
             ConstructorInfo ctor = type.GetConstructor(new[] { type });
-            Object copy = ctor != null ? (Object)ctor.Invoke(new object[] { original }) : (Object)CloneValue(original, new Dictionary<object, object>(), true);
+            Object copy = ctor != null ? (Object)ctor.Invoke(new object[] { original })
+                : (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
             copy.name = original.name + "(Clone)";
             return copy;
         }

@@ -76,7 +76,8 @@ namespace UnityEngine
                 if (values == null)
                     values = path != null && File.Exists(path)
                         ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path), new JsonSerializerSettings())
-                        : new Dictionary<string, string>();
+                        : null;
+                values = values ?? new Dictionary<string, string>();
                 return values;
             }
         }

@@ -54,9 +54,10 @@ namespace UnityEngine
                         normal = (c - p) / dist;
                         push = normal * (r - dist);
                     }
-                    body.transform.position += push;
+                    // Only along the axes the body's constraints leave free.
+                    body.transform.position += body.Free(push);
                     Vector3 v = body.velocity;
-                    body.velocity = v - Math.Min(0f, Vector3.Dot(v, normal)) * normal;
+                    body.velocity = body.Free(v - Math.Min(0f, Vector3.Dot(v, normal)) * normal);
                 }
             }
             touching = now;

@@ -5,22 +5,34 @@ namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
+        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+    }
+
     public class Rigidbody : Component
     {
         [SerializeField] float m_Mass = 1f;
         [SerializeField] bool m_IsKinematic;
         [SerializeField] bool m_UseGravity = true;
-        Vector3 m_Velocity;
-        Vector3 pendingAcceleration;   // Force / mass and Acceleration, applied over the next step
-        Vector3 pendingVelocityChange; // Impulse / mass and VelocityChange, applied at the next step
-        bool hasTargetPosition, hasTargetRotation;
-        Vector3 targetPosition;
-        Quaternion targetRotation;
+        [SerializeField] RigidbodyConstraints m_Constraints;
+        // Motion state is not serialized, so a copy starts at rest.
+        [NonSerialized] Vector3 m_Velocity;
+        [NonSerialized] Vector3 pendingAcceleration;   // Force / mass and Acceleration, applied over the next step
+        [NonSerialized] Vector3 pendingVelocityChange; // Impulse / mass and VelocityChange, applied at the next step
+        [NonSerialized] bool hasTargetPosition, hasTargetRotation;
+        [NonSerialized] Vector3 targetPosition;
+        [NonSerialized] Quaternion targetRotation;
 
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
         public float mass { get { return m_Mass; } set { m_Mass = Math.Max(value, 1e-7f); } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
         public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
+        // Frozen position axes keep no velocity and are not moved by the step (no rotation is simulated).
+        public RigidbodyConstraints constraints { get { return m_Constraints; } set { m_Constraints = value; } }
 
         // The body's pose is its transform's; setting it teleports.
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
@@ -101,11 +113,20 @@ namespace UnityEngine
             {
                 if (m_UseGravity)
                     m_Velocity += Physics.gravity * dt;
-                m_Velocity += pendingAcceleration * dt + pendingVelocityChange;
+                m_Velocity = Free(m_Velocity + pendingAcceleration * dt + pendingVelocityChange);
                 transform.position += m_Velocity * dt;
             }
             hasTargetPosition = hasTargetRotation = false;
             pendingAcceleration = pendingVelocityChange = Vector3.zero;
+        }
+
+        // v with the components along frozen position axes removed.
+        internal Vector3 Free(Vector3 v)
+        {
+            if ((m_Constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
+            if ((m_Constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
+            if ((m_Constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
+            return v;
         }
     }
 }

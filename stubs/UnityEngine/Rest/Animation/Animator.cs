@@ -16,12 +16,14 @@ namespace UnityEngine
 
         class BoolRule { public string param; public bool value; public string toState; }
 
+        // The controller (copied by Instantiate) and the play state (a copy starts afresh, as in the engine).
         readonly List<State> states = new List<State>();
         readonly List<BoolRule> boolRules = new List<BoolRule>();
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        readonly HashSet<string> triggers = new HashSet<string>();
-        State current;
-        float normalizedTime;
+        readonly Dictionary<string, bool> boolDefaults = new Dictionary<string, bool>();
+        [NonSerialized] readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        [NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
+        [NonSerialized] State current;
+        [NonSerialized] float normalizedTime;
 
         // Host side (the engine reads these from the controller asset): the first state added is the default one.
         public void AddState(string name, float length = 0.5f)
@@ -33,8 +35,8 @@ namespace UnityEngine
         public void AddBoolRule(string param, bool value, string toState)
         {
             boolRules.Add(new BoolRule { param = param, value = value, toState = toState });
-            if (!bools.ContainsKey(param))
-                bools[param] = !value;
+            if (!boolDefaults.ContainsKey(param))
+                boolDefaults[param] = !value;
         }
 
         public void AddEvent(string state, float normalizedTime, string method)
@@ -53,7 +55,7 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { bools[name] = value; }
 
-        public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
+        public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) || boolDefaults.TryGetValue(name, out v) ? v : false; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {

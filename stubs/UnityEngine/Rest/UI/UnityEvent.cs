@@ -10,7 +10,8 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        internal readonly List<Delegate> calls = new List<Delegate>();
+        // Listeners added from code: Instantiate does not copy them.
+        [NonSerialized] internal readonly List<Delegate> calls = new List<Delegate>();
 
         public void RemoveAllListeners() { calls.Clear(); }
 
