@@ -68,6 +68,7 @@ public class Colorer : MonoBehaviour
         // Runs before Initialized is set, so Update never reads skybox colours that have not been
         // picked yet.
         SetUpColors();
+        StartCoroutine(SetupBall());
         
         Initialized = true;
     }

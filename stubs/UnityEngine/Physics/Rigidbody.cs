@@ -1,4 +1,4 @@
-// Stand-in for the game engine (no engine runs here): Rigidbody, a body the physics step moves, and ForceMode.
+// Stand-in for the game engine (no engine runs here): Rigidbody, a body the physics step moves, ForceMode and RigidbodyConstraints.
 using System;
 
 namespace UnityEngine
