@@ -68,7 +68,6 @@ public class Colorer : MonoBehaviour
         // Runs before Initialized is set, so Update never reads skybox colours that have not been
         // picked yet.
         SetUpColors();
-        StartCoroutine(SetupBall());
         
         Initialized = true;
     }
