@@ -19,6 +19,7 @@ public class SettingsManager : MonoBehaviour
     private bool SoundEnabled;
     private Settings.QualityEnum Quality;
     private Settings.JoystickAxisTypeEnum JoystickAxisType = JoystickAxisTypeEnum.Middle;
+    private Settings.TouchInputTypeEnum TouchInputType;
     private Bloom Bloom;
     private Vignette Vignette;
     private bool DefaultBloomState;
@@ -93,10 +94,11 @@ public class SettingsManager : MonoBehaviour
             UpdateQuality();
             Quality = Settings.Quality;
         }
-        if (JoystickAxisType != Settings.JoystickAxisType || NeedRefresh)
+        if (JoystickAxisType != Settings.JoystickAxisType || TouchInputType != Settings.TouchInputType || NeedRefresh)
         {
             UpdateInputType();
             JoystickAxisType = Settings.JoystickAxisType;
+            TouchInputType = Settings.TouchInputType;
         }
         NeedRefresh = false;
     }
