@@ -269,7 +269,15 @@ namespace Example
             }
             if (button.IsInteractable() && button.isActiveAndEnabled)
             {
-                button.onClick.Invoke();
+                // As the engine's event system: an exception in a click handler is logged and the game goes on.
+                try
+                {
+                    button.onClick.Invoke();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(name + " click: " + e);
+                }
             }
             EngineHost.Frame();
             return null;

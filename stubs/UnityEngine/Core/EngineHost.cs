@@ -55,9 +55,11 @@ namespace UnityEngine
         public static int ErrorCount { get { return Engine.errorCount; } }
 
         // As the engine's reload on entering play: every object and scene dropped, and the static fields of the game's
-        // types and of this stand-in set back to their initial values.
+        // types and of this stand-in set back to their initial values, the JSON package's default settings (which the
+        // game replaces) included.
         public static void Reset()
         {
+            Newtonsoft.Json.JsonConvert.DefaultSettings = null;
             foreach (GameObject go in Engine.allObjects)
             {
                 go.destroyed = true;
