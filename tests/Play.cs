@@ -89,7 +89,7 @@ namespace Tests
         public static (float angle, bool kill)[] Pieces(int floor)
         {
             Floor f = Tower.Floors[floor];
-            return f.PlatformsContainer.GetComponentsInChildren<BoxCollider>()
+            return f.PlatformsContainer.GetComponentsInChildren<BoxCollider>(true)
                 .Select(box =>
                 {
                     Vector3 c = box.transform.TransformPoint(box.center);

@@ -48,6 +48,8 @@ namespace UnityEngine
 
         public static void ApplicationQuit() { Engine.Broadcast("OnApplicationQuit", null); }
 
+        public static bool AdsReady { get { return Monetization.Monetization.filled; } set { Monetization.Monetization.filled = value; } }
+
         public static string PrefsPath { get { return PlayerPrefs.path; } set { PlayerPrefs.path = value; } }
 
         public static void AddLayer(string name, int index) { LayerMask.names[name] = index; }

@@ -15,6 +15,8 @@ namespace UnityEngine.Monetization
     public static class Monetization
     {
         static bool initialized = false;
+        // Whether the service has an ad to fill a placement with (the host says; none without a network).
+        internal static bool filled = true;
 
         // The real service readies the game's placements some time after this; here every placement is ready at once.
         public static void Initialize(string gameId, bool testMode)
@@ -24,7 +26,7 @@ namespace UnityEngine.Monetization
 
         public static bool IsReady(string placementId)
         {
-            return initialized && !string.IsNullOrEmpty(placementId);
+            return initialized && filled && !string.IsNullOrEmpty(placementId);
         }
 
         public static PlacementContent GetPlacementContent(string placementId)
