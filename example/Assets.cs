@@ -116,7 +116,7 @@ namespace Example
             Break = Clip("Break", 0.8f);
             Wind = Clip("Wind", 1f);
             Spiral = Clip("Spiral", 1f);
-            Spawn = Clip("Spawn", 0.4f);
+            Spawn = Clip("Spawn", 0.8f);
             FloorComplete = Clip("FloorComplete", 0.3f);
             LevelComplete = Clip("LevelComplete", 1.5f);
         }
@@ -187,7 +187,7 @@ namespace Example
         void MakeEffects()
         {
             // Spawn effect: removed once its 0.5 s particles have disabled EffectRoot and its sound
-            // has finished.
+            // (0.8 s, outlasting them) has finished.
             SpawnEffect = new GameObject("SpawnEffect");
             BallSpawnEffect spawnEffect = SpawnEffect.AddComponent<BallSpawnEffect>();
             AudioSourceTimeLine timeLine = SpawnEffect.AddComponent<AudioSourceTimeLine>();

@@ -520,7 +520,8 @@ namespace Example
             cameraRoot.tag = "FollowingCameraRoot";
             CameraFollow follow = cameraRoot.AddComponent<CameraFollow>();
             follow.Offset = new Vector3(0f, 2.5f, -5f);
-            follow.MaxHeightDifference = 1f;
+            // As high as the offset: the camera keeps 2.5 above a falling ball and stays put while it rises.
+            follow.MaxHeightDifference = 2.5f;
             follow.OffsetFromFinish = 3f;
             Camera mainCamera = BuildMainCamera(cameraRoot);
 
