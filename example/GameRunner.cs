@@ -39,6 +39,9 @@ namespace Example
                 Physics.IgnoreLayerCollision(NoCollisionLayer, layer, true);
             }
 
+            // Project settings: the ball's checkers look before BallPhysics reads them in a physics step.
+            EngineHost.SetExecutionOrder(typeof(ColliderChecker), -100);
+
             Assets = Assets.Make();
             new Scenes(Assets).Register();
 

@@ -195,7 +195,8 @@ namespace Tests
                 Assert.True(light && heavy && push && impulse, $"light {light} heavy {heavy} push {push} impulse {impulse}");
                 Assert.Equal(0f, rise);
                 Assert.True(shake > 0.001f);
-                AssertNear(Play.Tower.FinishFloorObject.transform.position.y + 3f, root.position.y, 0.05f);
+                // Pinned 3 above the finish, less the last follow step of the falling ball (a frame's fall at most).
+                AssertNear(Play.Tower.FinishFloorObject.transform.position.y + 3f, root.position.y, 0.25f);
                 play.NoErrors();
             }
         }

@@ -97,30 +97,44 @@ namespace Tests
                 }).ToArray();
         }
 
-        // What lies under the ball after the tower turns by turn degrees: 0 a gap, 1 a plain piece, 2 a kill piece.
+        // What lies under the ball after the tower turns by turn degrees: 0 a gap, 1 a plain piece that
+        // holds it, 2 a kill piece it may touch, -1 a plain piece only at its edge (it may fall or not).
         public static int Under((float angle, bool kill)[] pieces, float turn)
         {
+            // A piece is 11.25 degrees wide and the ball's radius spans 8.2 degrees at its path.
+            const float touch = 5.625f + 8.2f;
             int worst = 0;
             foreach (var piece in pieces)
-                if (Mathf.Abs(Mathf.DeltaAngle(piece.angle - turn, 0f)) < 5.625f + 8.2f + 2f)
-                    worst = Math.Max(worst, piece.kill ? 2 : 1);
+            {
+                float off = Mathf.Abs(Mathf.DeltaAngle(piece.angle - turn, 0f));
+                if (piece.kill && off < touch + 2f)
+                    return 2;
+                if (off < touch - 2f)
+                    worst = 1;
+                else if (off < touch + 2f && worst == 0)
+                    worst = -1;
+            }
             return worst;
         }
 
         /// <summary>
         /// Turns the tower by dragging, at most limit degrees, choosing where the ball will land:
         /// on what it wants (0 a gap, 2 a kill piece) if that can be reached, else on the safe spot
-        /// nearest to it. Returns the turn.
+        /// nearest to it. The drag is slow enough for the tower to follow it without its speed cap.
         /// </summary>
         public float Steer(int floor, int wanted, float limit = 60f)
         {
             var pieces = Pieces(floor);
             var targets = Enumerable.Range(-180, 360).Where(a => Under(pieces, a) == wanted).ToArray();
+            // Dropping where the fall ends on a kill piece is avoided while another drop is to be had.
+            bool safeDrop = wanted == 0 && targets.Any(a => SafeBelow(floor + 1, a));
+            if (safeDrop)
+                targets = targets.Where(a => SafeBelow(floor + 1, a)).ToArray();
             float best = 0f, bestScore = float.MaxValue;
             for (float turn = -limit; turn <= limit && targets.Length > 0; turn += 1f)
             {
                 int landing = Under(pieces, turn);
-                if (landing == 2 && wanted != 2)
+                if (landing == 2 && wanted != 2 || landing == -1 || landing == 0 && safeDrop && !SafeBelow(floor + 1, turn))
                     continue;
                 float score = targets.Min(a => Mathf.Abs(Mathf.DeltaAngle(a, turn))) * 10f + Mathf.Abs(turn);
                 if (score < bestScore)
@@ -130,34 +144,64 @@ namespace Tests
                 }
             }
             if (Mathf.Abs(best) >= 1f)
-                Do(FormattableString.Invariant($"drag {-best / DegreesPerPixel} {Mathf.Max(Mathf.Abs(best) / 90f, 0.05f)}"));
+            {
+                // Faster than a degree a frame, the physics steps that gather two frames hit the tower's
+                // speed cap: of every six frames' turn one frame's is lost, so the drag asks for more.
+                float perFrame = DragDegreesPerSecond * EngineHost.FrameDeltaTime;
+                float efficiency = perFrame <= 1f ? 1f : (4f * perFrame + Mathf.Min(2f * perFrame, 2f)) / (6f * perFrame);
+                Do(FormattableString.Invariant($"drag {-best / efficiency / DegreesPerPixel} {Mathf.Abs(best) / DragDegreesPerSecond}"));
+            }
             else
                 EngineHost.Frame();
             return best;
         }
 
+        // A ball dropped at this turn lands on no kill piece further down.
+        static bool SafeBelow(int floor, float turn)
+        {
+            if (floor >= Tower.FloorCount)
+                return true;
+            int under = Under(Pieces(floor), turn);
+            return under == 1 || under == 0 && SafeBelow(floor + 1, turn);
+        }
+
+        const float DragDegreesPerSecond = 90f;
+
+        /// <summary>How far the tower can turn before the ball next lands on the current floor.</summary>
+        public static float TurnBeforeLanding()
+        {
+            float vy = Ball.Physics.Rigidbody.velocity.y;
+            float h = Mathf.Max(0f, Ball.transform.position.y - 0.25f - FloorTop(Tower.CurrentFloor));
+            float t = (vy + Mathf.Sqrt(vy * vy + 2f * 9.81f * h)) / 9.81f;
+            return Mathf.Clamp((t - 0.12f) * DragDegreesPerSecond, 0f, 90f);
+        }
+
         /// <summary>
-        /// Steers gaps under the ball until it has passed the given number of floors, turning as it
-        /// rises from a bounce or as it falls towards a new floor.
+        /// Steers gaps under the ball until it has passed the given number of floors: once in each
+        /// flight, as it leaves a floor or falls towards a new one, the tower turns as far as it can
+        /// before the ball lands.
         /// </summary>
         public bool DropFloors(int count, float seconds = 60f)
         {
             int target = Math.Min(Tower.CurrentFloor + count, Tower.FloorCount);
             float end = Time.time + seconds;
-            int steeredFor = -1;
+            int floor = -1;
+            bool steered = false;
             while (Tower.CurrentFloor < target && Ball.Live && Time.time < end)
             {
-                float vy = Ball.Physics.Rigidbody.velocity.y;
-                float height = Ball.transform.position.y - FloorTop(Tower.CurrentFloor);
-                if (vy > 0f && height < 0.6f || vy < 0f && height > 1.2f && steeredFor != Tower.CurrentFloor)
+                if (Ball.Physics.TouchingGround || Tower.CurrentFloor != floor)
                 {
-                    steeredFor = Tower.CurrentFloor;
-                    Steer(Tower.CurrentFloor, 0, vy > 0f ? 60f : 40f);
+                    // Falling onto a floor whose landing was planned safe at the drop, the tower stays.
+                    steered = !Ball.Physics.TouchingGround && floor >= 0 && SafeBelow(Tower.CurrentFloor, 0f);
+                    floor = Tower.CurrentFloor;
+                }
+                if (!steered && !Ball.Physics.TouchingGround && !Ball.Physics.Rebouncing)
+                {
+                    steered = true;
+                    Steer(Tower.CurrentFloor, 0, TurnBeforeLanding());
                 }
                 else
                     EngineHost.Frame();
-                if (vy > 0f && height >= 0.6f)
-                    steeredFor = -1;
             }
             return Tower.CurrentFloor >= target;
         }

@@ -117,9 +117,12 @@ namespace UnityEngine
                     Call(mb, method, arg);
         }
 
+        // The project's script execution order: lower runs first, unlisted scripts at 0.
+        internal static Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
+
         static void CallAll(string name)
         {
-            foreach (MonoBehaviour mb in LiveComponents<MonoBehaviour>().ToArray())
+            foreach (MonoBehaviour mb in LiveComponents<MonoBehaviour>().OrderBy(mb => executionOrder.TryGetValue(mb.GetType(), out int order) ? order : 0).ToArray())
                 if (mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy)
                     Call(mb, name);
         }

@@ -52,6 +52,9 @@ namespace UnityEngine
 
         public static string PrefsPath { get { return PlayerPrefs.path; } set { PlayerPrefs.path = value; } }
 
+        // The project's script execution order: scripts with a lower order get their messages first.
+        public static void SetExecutionOrder(Type script, int order) { Engine.executionOrder[script] = order; }
+
         public static void AddLayer(string name, int index) { LayerMask.names[name] = index; }
 
         public static int ErrorCount { get { return Engine.errorCount; } }
