@@ -30,12 +30,11 @@ namespace UnityEngine
     {
         internal static List<GameObject> allObjects = new List<GameObject>();
         internal static List<SceneData> scenes = new List<SceneData>();
-        internal static SceneData DontDestroyScene = new SceneData { name = "DontDestroyOnLoad", loaded = true, handle = -1 };
+        internal static SceneData DontDestroyScene = new SceneData { name = "DontDestroyOnLoad", loaded = true };
         internal static SceneData activeScene;
         internal static SceneData buildingScene;
         internal static int assetDepth;
         internal static int suspendWake;
-        internal static int nextHandle = 1;
         internal static Dictionary<string, Action> builders = new Dictionary<string, Action>();
         internal static List<Action> pendingSceneOps = new List<Action>();
         internal static List<Action> nextFrameActions = new List<Action>();
@@ -315,7 +314,7 @@ namespace UnityEngine
             if (mode == SceneManagement.LoadSceneMode.Single)
                 foreach (SceneData old in scenes.Where(s => s.loaded).ToArray())
                     UnloadScene(old);
-            var scene = new SceneData { name = name, handle = nextHandle++, loaded = true, building = true };
+            var scene = new SceneData { name = name, loaded = true, building = true };
             scenes.Add(scene);
             if (activeScene == null || !activeScene.loaded)
                 activeScene = scene;

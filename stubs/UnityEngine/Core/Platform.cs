@@ -28,7 +28,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
     public static class Application
     {
@@ -86,7 +86,6 @@ namespace UnityEngine
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
         public static void SetString(string key, string value) { Values[key] = value; }
-        public static void DeleteKey(string key) { Values.Remove(key); }
 
         public static void Save()
         {
@@ -111,7 +110,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) { Console.WriteLine(message); }
         public static void LogWarning(object message) { Console.WriteLine(message); }
         public static void LogError(object message) { Engine.LogError(message?.ToString()); }
     }

@@ -8,7 +8,6 @@ namespace UnityEngine
     internal class SceneData
     {
         internal string name;
-        internal int handle;
         internal bool loaded;
         internal bool building;
     }
@@ -18,7 +17,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 }
 
@@ -34,8 +32,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return data?.name; } }
         public bool isLoaded { get { return data != null && data.loaded; } }
-        public int handle { get { return data == null ? 0 : data.handle; } }
-        public bool IsValid() { return data != null; }
 
         public GameObject[] GetRootGameObjects()
         {
@@ -77,7 +73,5 @@ namespace UnityEngine.SceneManagement
         {
             return new Scene(Engine.scenes.LastOrDefault(s => s.name == name && s.loaded));
         }
-
-        public static int sceneCount { get { return Engine.scenes.Count(s => s.loaded && s != Engine.DontDestroyScene); } }
     }
 }

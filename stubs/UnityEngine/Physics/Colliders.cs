@@ -26,13 +26,6 @@ namespace UnityEngine
             }
         }
 
-        // World-space axis-aligned bounds; empty while the collider is disabled or inactive.
-        public Bounds bounds
-        {
-            get { return enabled && gameObject.activeInHierarchy ? WorldBounds() : new Bounds(Vector3.zero, Vector3.zero); }
-        }
-
-        internal abstract Bounds WorldBounds();
         internal abstract Vector3 WorldCenter();
         internal abstract float WorldVolume();
         // Closest point of the collider's volume to p (p itself when inside).
@@ -56,7 +49,6 @@ namespace UnityEngine
             return new PhysicsWorld.Obb(t.TransformPoint(m_Center), t.rotation, h);
         }
 
-        internal override Bounds WorldBounds() { return WorldBox().Aabb(); }
         internal override Vector3 WorldCenter() { return transform.TransformPoint(m_Center); }
         internal override float WorldVolume() { Vector3 h = WorldBox().h; return 8f * h.x * h.y * h.z; }
         internal override Vector3 ClosestPointWorld(Vector3 p, out bool inside) { return WorldBox().ClosestPoint(p, out inside); }
@@ -67,7 +59,6 @@ namespace UnityEngine
         [SerializeField] Vector3 m_Center = Vector3.zero;
         [SerializeField] float m_Radius = 0.5f;
 
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public float radius { get { return m_Radius; } set { m_Radius = value; } }
 
         // The radius scales by the largest absolute component of the lossy scale.
@@ -78,7 +69,6 @@ namespace UnityEngine
         }
 
         internal override Vector3 WorldCenter() { return transform.TransformPoint(m_Center); }
-        internal override Bounds WorldBounds() { float r = WorldRadius(); return new Bounds(WorldCenter(), new Vector3(r, r, r) * 2f); }
         internal override float WorldVolume() { float r = WorldRadius(); return 4f / 3f * (float)Math.PI * r * r * r; }
 
         internal override Vector3 ClosestPointWorld(Vector3 p, out bool inside)

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
@@ -31,11 +30,6 @@ namespace UnityEngine
         }
 
         // The enabled non-trigger colliders on live objects, in layerMask, that meet the oriented box.
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents)
-        {
-            return OverlapBox(center, halfExtents, Quaternion.identity, DefaultRaycastLayers);
-        }
-
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = DefaultRaycastLayers)
         {
             var query = new PhysicsWorld.Obb(center, orientation,

@@ -20,7 +20,7 @@ namespace UnityEngine
 
             var boxes = new List<BoxCollider>(Engine.LiveComponents<BoxCollider>());
             var now = new HashSet<(Collider, Collider)>(new PairComparer());
-            var entered = new List<(SphereCollider sphere, BoxCollider box, Vector3 relative)>();
+            var entered = new List<(SphereCollider sphere, BoxCollider box)>();
             foreach (SphereCollider sphere in new List<SphereCollider>(Engine.LiveComponents<SphereCollider>()))
             {
                 Rigidbody body = sphere.attachedRigidbody;
@@ -43,7 +43,7 @@ namespace UnityEngine
                     var pair = ((Collider)sphere, (Collider)box);
                     now.Add(pair);
                     if (!touching.Contains(pair))
-                        entered.Add((sphere, box, (boxBody != null ? boxBody.velocity : Vector3.zero) - body.velocity));
+                        entered.Add((sphere, box));
                     if (sphere.isTrigger || box.isTrigger || (!inside && dist >= r))
                         continue;
                     Vector3 normal, push;
@@ -65,18 +65,18 @@ namespace UnityEngine
             foreach (var e in entered)
             {
                 bool trigger = e.sphere.isTrigger || e.box.isTrigger;
-                Send(e.box, e.sphere, trigger, -e.relative);
-                Send(e.sphere, e.box, trigger, e.relative);
+                Send(e.box, e.sphere, trigger);
+                Send(e.sphere, e.box, trigger);
             }
         }
 
         // The message goes to the collider's object and, if different, to its body's object.
-        static void Send(Collider self, Collider other, bool trigger, Vector3 relativeVelocity)
+        static void Send(Collider self, Collider other, bool trigger)
         {
             if (self == null || other == null)
                 return;
             string method = trigger ? "OnTriggerEnter" : "OnCollisionEnter";
-            object arg = trigger ? (object)other : new Collision(other, relativeVelocity);
+            object arg = trigger ? (object)other : new Collision(other);
             GameObject own = self.gameObject;
             Rigidbody body = self.attachedRigidbody;
             if (own.activeInHierarchy)
@@ -132,17 +132,6 @@ namespace UnityEngine
                 }
                 normal = Axis(axis) * (local[axis] >= 0f ? 1f : -1f);
                 return normal * (least + r);
-            }
-
-            public Bounds Aabb()
-            {
-                Vector3 e = Vector3.zero;
-                for (int i = 0; i < 3; i++)
-                {
-                    Vector3 a = Axis(i) * Half(i);
-                    e += new Vector3(Math.Abs(a.x), Math.Abs(a.y), Math.Abs(a.z));
-                }
-                return new Bounds(c, e * 2f);
             }
 
             // Separating axis test: the three face axes of each box and their nine cross products.

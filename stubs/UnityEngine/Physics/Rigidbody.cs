@@ -8,9 +8,8 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
+        FreezeRotation = 112
     }
 
     public class Rigidbody : Component
@@ -30,7 +29,6 @@ namespace UnityEngine
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
         public float mass { get { return m_Mass; } set { m_Mass = Math.Max(value, 1e-7f); } }
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
-        public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
         // Frozen position axes keep no velocity and are not moved by the step (no rotation is simulated).
         public RigidbodyConstraints constraints { get { return m_Constraints; } set { m_Constraints = value; } }
 

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum GradientMode { Blend = 0, Fixed = 1 }
+    public enum GradientMode { Fixed = 1 }
 
     [Serializable]
     public struct GradientColorKey
@@ -43,14 +43,6 @@ namespace UnityEngine
             this.alphaKeys = alphaKeys;
         }
 
-        public Color Evaluate(float time)
-        {
-            time = Mathf.Clamp01(time);
-            Color c = Pick(m_ColorKeys, time, k => k.time, k => k.color, Color.LerpUnclamped);
-            c.a = Pick(m_AlphaKeys, time, k => k.time, k => k.alpha, Mathf.LerpUnclamped);
-            return c;
-        }
-
         internal Gradient Copy()
         {
             return new Gradient { m_ColorKeys = (GradientColorKey[])m_ColorKeys.Clone(), m_AlphaKeys = (GradientAlphaKey[])m_AlphaKeys.Clone(), m_Mode = m_Mode };
@@ -61,23 +53,6 @@ namespace UnityEngine
             if (keys == null)
                 throw new ArgumentNullException(nameof(keys));
             return keys.OrderBy(time).ToArray();
-        }
-
-        // Blend: linear between the keys around the time. Fixed: the value of the first key at or after the time.
-        V Pick<K, V>(K[] keys, float t, Func<K, float> time, Func<K, V> value, Func<V, V, float, V> lerp)
-        {
-            if (keys.Length == 0)
-                return default(V);
-            for (int i = 0; i < keys.Length; i++)
-            {
-                if (t > time(keys[i]))
-                    continue;
-                if (i == 0 || m_Mode == GradientMode.Fixed)
-                    return value(keys[i]);
-                float t0 = time(keys[i - 1]), t1 = time(keys[i]);
-                return lerp(value(keys[i - 1]), value(keys[i]), t1 > t0 ? (t - t0) / (t1 - t0) : 1f);
-            }
-            return value(keys[keys.Length - 1]);
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game engine (no engine runs here): Graphics (the device tier; blits draw nothing) and Gizmos (draw nothing).
 namespace UnityEngine.Rendering
 {
-    public enum GraphicsTier { Tier1 = 0, Tier2 = 1, Tier3 = 2 }
+    public enum GraphicsTier { Tier1 = 0, Tier3 = 2 }
 }
 
 namespace UnityEngine
@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
-        public static void Blit(Texture source, Material mat, int pass = -1) { }
     }
 
     public static class Gizmos

@@ -47,7 +47,6 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
-        public bool IsEmpty { get { return values.Count == 0; } }
         public void Clear() { values.Clear(); }
 
         public void CopyFrom(PropertyStore other)
@@ -76,11 +75,6 @@ namespace UnityEngine
             for (int i = 0; i < array.Length && i < source.Count; i++)
                 array[i] = source[i];
             values[name] = array;
-        }
-
-        public Vector4[] GetVectorArray(string name)
-        {
-            return values.TryGetValue(name, out object v) && v is Vector4[] array ? (Vector4[])array.Clone() : null;
         }
     }
 
@@ -115,38 +109,22 @@ namespace UnityEngine
         public Color GetColor(string name) { return store.GetVector(name); }
         public Color GetColor(int nameID) { return GetColor(Shader.IdToName(nameID)); }
 
-        public void SetVector(string name, Vector4 value) { store.Set(name, value); }
-        public void SetVector(int nameID, Vector4 value) { SetVector(Shader.IdToName(nameID), value); }
-        public Vector4 GetVector(string name) { return store.GetVector(name); }
-        public Vector4 GetVector(int nameID) { return GetVector(Shader.IdToName(nameID)); }
-
         public void SetFloat(string name, float value) { store.Set(name, value); }
         public void SetFloat(int nameID, float value) { SetFloat(Shader.IdToName(nameID), value); }
         public float GetFloat(string name) { return store.GetFloat(name); }
-        public float GetFloat(int nameID) { return GetFloat(Shader.IdToName(nameID)); }
 
         // Integers are kept as floats, as the engine's SetInt does.
-        public void SetInt(string name, int value) { SetFloat(name, value); }
         public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
         public int GetInt(string name) { return (int)GetFloat(name); }
-        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
 
         public void SetMatrix(string name, Matrix4x4 value) { store.Set(name, value); }
-        public void SetMatrix(int nameID, Matrix4x4 value) { SetMatrix(Shader.IdToName(nameID), value); }
-        public Matrix4x4 GetMatrix(string name) { return store.GetMatrix(name); }
-        public Matrix4x4 GetMatrix(int nameID) { return GetMatrix(Shader.IdToName(nameID)); }
 
         public void SetTexture(string name, Texture value) { store.Set(name, value); }
         public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IdToName(nameID), value); }
         public Texture GetTexture(string name) { return store.GetTexture(name); }
-        public Texture GetTexture(int nameID) { return GetTexture(Shader.IdToName(nameID)); }
 
         public void SetVectorArray(string name, Vector4[] values) { store.SetVectorArray(name, values); }
         public void SetVectorArray(int nameID, Vector4[] values) { SetVectorArray(Shader.IdToName(nameID), values); }
-        public void SetVectorArray(string name, List<Vector4> values) { store.SetVectorArray(name, values); }
-        public void SetVectorArray(int nameID, List<Vector4> values) { SetVectorArray(Shader.IdToName(nameID), values); }
-        public Vector4[] GetVectorArray(string name) { return store.GetVectorArray(name); }
-        public Vector4[] GetVectorArray(int nameID) { return GetVectorArray(Shader.IdToName(nameID)); }
     }
 
     // Per-renderer values; a renderer keeps a copy of the block it is given.
@@ -154,27 +132,9 @@ namespace UnityEngine
     {
         internal readonly PropertyStore store = new PropertyStore();
 
-        public bool isEmpty { get { return store.IsEmpty; } }
         public void Clear() { store.Clear(); }
 
-        public void SetColor(string name, Color value) { store.Set(name, (Vector4)value); }
-        public void SetColor(int nameID, Color value) { SetColor(Shader.IdToName(nameID), value); }
-        public Color GetColor(string name) { return store.GetVector(name); }
-        public Color GetColor(int nameID) { return GetColor(Shader.IdToName(nameID)); }
-
-        public void SetVector(string name, Vector4 value) { store.Set(name, value); }
-        public void SetVector(int nameID, Vector4 value) { SetVector(Shader.IdToName(nameID), value); }
-        public Vector4 GetVector(string name) { return store.GetVector(name); }
-        public Vector4 GetVector(int nameID) { return GetVector(Shader.IdToName(nameID)); }
-
-        public void SetFloat(string name, float value) { store.Set(name, value); }
-        public void SetFloat(int nameID, float value) { SetFloat(Shader.IdToName(nameID), value); }
-        public float GetFloat(string name) { return store.GetFloat(name); }
-        public float GetFloat(int nameID) { return GetFloat(Shader.IdToName(nameID)); }
-
         public void SetMatrix(string name, Matrix4x4 value) { store.Set(name, value); }
-        public void SetMatrix(int nameID, Matrix4x4 value) { SetMatrix(Shader.IdToName(nameID), value); }
         public Matrix4x4 GetMatrix(string name) { return store.GetMatrix(name); }
-        public Matrix4x4 GetMatrix(int nameID) { return GetMatrix(Shader.IdToName(nameID)); }
     }
 }

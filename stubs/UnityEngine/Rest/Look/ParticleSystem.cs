@@ -4,9 +4,8 @@ using System;
 namespace UnityEngine
 {
     public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2, Callback = 3 }
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
-    public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
-    public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
+    public enum ParticleSystemStopBehavior { StopEmitting = 1 }
+    public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, RandomColor = 4 }
 
     [RequireComponent(typeof(ParticleSystemRenderer))]
     public sealed class ParticleSystem : Component, IAwake, IFrameTick
@@ -16,12 +15,9 @@ namespace UnityEngine
         [SerializeField] bool m_PlayOnAwake = true;
         [SerializeField] MinMaxGradient m_StartColor = new MinMaxGradient(Color.white);
         [SerializeField] ParticleSystemStopAction m_StopAction;
-        [SerializeField] bool m_EmissionEnabled = true;
         [SerializeField] MinMaxCurve m_RateOverTime = 10f;
         [SerializeField] MinMaxCurve m_RateOverDistance = 0f;
-        [SerializeField] bool m_ColorOverLifetimeEnabled;
         [SerializeField] MinMaxGradient m_ColorOverLifetime = new MinMaxGradient(new Gradient());
-        [SerializeField] bool m_ShapeEnabled = true;
         [SerializeField] MeshRenderer m_ShapeMeshRenderer;
 
         [NonSerialized] bool playing;
@@ -29,7 +25,6 @@ namespace UnityEngine
         [NonSerialized] float playTime;
 
         public bool isPlaying { get { return playing; } }
-        public float time { get { return playTime; } set { playTime = Math.Max(0f, value); } }
 
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
@@ -125,7 +120,6 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
 
-            public bool enabled { get { return ps.m_EmissionEnabled; } set { ps.m_EmissionEnabled = value; } }
             public MinMaxCurve rateOverTime { get { return ps.m_RateOverTime; } set { ps.m_RateOverTime = value; } }
             public MinMaxCurve rateOverDistance { get { return ps.m_RateOverDistance; } set { ps.m_RateOverDistance = value; } }
         }
@@ -135,7 +129,6 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal ColorOverLifetimeModule(ParticleSystem ps) { this.ps = ps; }
 
-            public bool enabled { get { return ps.m_ColorOverLifetimeEnabled; } set { ps.m_ColorOverLifetimeEnabled = value; } }
             public MinMaxGradient color { get { return ps.m_ColorOverLifetime.Copy(); } set { ps.m_ColorOverLifetime = value.Copy(); } }
         }
 
@@ -144,61 +137,45 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal ShapeModule(ParticleSystem ps) { this.ps = ps; }
 
-            public bool enabled { get { return ps.m_ShapeEnabled; } set { ps.m_ShapeEnabled = value; } }
             public MeshRenderer meshRenderer { get { return ps.m_ShapeMeshRenderer; } set { ps.m_ShapeMeshRenderer = value; } }
         }
 
-        // color and colorMax are one value, as are gradient and gradientMax.
+        // color and colorMax are one value.
         [Serializable]
         public struct MinMaxGradient
         {
             [SerializeField] ParticleSystemGradientMode m_Mode;
-            [SerializeField] Gradient m_GradientMin;
             [SerializeField] Gradient m_GradientMax;
             [SerializeField] Color m_ColorMin;
             [SerializeField] Color m_ColorMax;
 
             public MinMaxGradient(Color color) : this() { m_Mode = ParticleSystemGradientMode.Color; m_ColorMin = Color.black; m_ColorMax = color; }
-            public MinMaxGradient(Color min, Color max) : this() { m_Mode = ParticleSystemGradientMode.TwoColors; m_ColorMin = min; m_ColorMax = max; }
             public MinMaxGradient(Gradient gradient) : this() { m_Mode = ParticleSystemGradientMode.Gradient; m_GradientMax = gradient; }
-            public MinMaxGradient(Gradient min, Gradient max) : this() { m_Mode = ParticleSystemGradientMode.TwoGradients; m_GradientMin = min; m_GradientMax = max; }
 
             public ParticleSystemGradientMode mode { get { return m_Mode; } set { m_Mode = value; } }
             public Color color { get { return m_ColorMax; } set { m_ColorMax = value; } }
             public Color colorMin { get { return m_ColorMin; } set { m_ColorMin = value; } }
             public Color colorMax { get { return m_ColorMax; } set { m_ColorMax = value; } }
             public Gradient gradient { get { return m_GradientMax; } set { m_GradientMax = value; } }
-            public Gradient gradientMin { get { return m_GradientMin; } set { m_GradientMin = value; } }
-            public Gradient gradientMax { get { return m_GradientMax; } set { m_GradientMax = value; } }
-
-            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
-            public static implicit operator MinMaxGradient(Gradient gradient) { return new MinMaxGradient(gradient); }
 
             // The system keeps its own copy of the gradients, as the engine keeps them natively.
             internal MinMaxGradient Copy()
             {
                 MinMaxGradient copy = this;
-                copy.m_GradientMin = m_GradientMin?.Copy();
                 copy.m_GradientMax = m_GradientMax?.Copy();
                 return copy;
             }
         }
 
-        // constant and constantMax are one value. Curves are not kept.
+        // Curves are not kept.
         [Serializable]
         public struct MinMaxCurve
         {
-            [SerializeField] ParticleSystemCurveMode m_Mode;
-            [SerializeField] float m_ConstantMin;
             [SerializeField] float m_ConstantMax;
 
-            public MinMaxCurve(float constant) : this() { m_Mode = ParticleSystemCurveMode.Constant; m_ConstantMax = constant; }
-            public MinMaxCurve(float min, float max) : this() { m_Mode = ParticleSystemCurveMode.TwoConstants; m_ConstantMin = min; m_ConstantMax = max; }
+            public MinMaxCurve(float constant) : this() { m_ConstantMax = constant; }
 
-            public ParticleSystemCurveMode mode { get { return m_Mode; } set { m_Mode = value; } }
             public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
-            public float constantMin { get { return m_ConstantMin; } set { m_ConstantMin = value; } }
-            public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
 
             public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }

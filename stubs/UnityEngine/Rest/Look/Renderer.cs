@@ -4,11 +4,8 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField] Material m_Material;
-        [SerializeField] bool m_Enabled = true;
         [System.NonSerialized] Material instance;
         [System.NonSerialized] MaterialPropertyBlock block;
-
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
         public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
 

@@ -1,7 +1,7 @@
 // Stand-in for the game engine (no engine runs here): textures and render textures, sizes only.
 namespace UnityEngine
 {
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
 
     public class Texture : Object
     {
@@ -13,10 +13,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        [System.NonSerialized] bool created;
-
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             this.width = width;
@@ -28,8 +24,7 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
 
-        public bool Create() { created = true; return true; }
-        public void Release() { created = false; }
-        public bool IsCreated() { return created; }
+        public bool Create() { return true; }
+        public void Release() { }
     }
 }

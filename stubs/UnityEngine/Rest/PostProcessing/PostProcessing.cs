@@ -16,37 +16,25 @@ namespace UnityEngine.Rendering.PostProcessing
         public T value;
 
         public ParameterOverride() : this(default(T), false) { }
-        public ParameterOverride(T value) : this(value, false) { }
         public ParameterOverride(T value, bool overrideState) { this.value = value; this.overrideState = overrideState; }
-
-        public void Override(T x) { overrideState = true; value = x; }
-
-        public static implicit operator T(ParameterOverride<T> prop) { return prop.value; }
     }
 
-    [Serializable] public sealed class FloatParameter : ParameterOverride<float> { }
     [Serializable] public sealed class BoolParameter : ParameterOverride<bool> { }
     [Serializable] public sealed class ColorParameter : ParameterOverride<Color> { }
 
     [Serializable]
     public class PostProcessEffectSettings : ScriptableObject
     {
-        public bool active = true;
         public BoolParameter enabled = new BoolParameter { overrideState = true, value = false };
     }
 
     [Serializable]
-    public sealed class Bloom : PostProcessEffectSettings
-    {
-        public FloatParameter intensity = new FloatParameter { value = 0f };
-        public FloatParameter threshold = new FloatParameter { value = 1f };
-    }
+    public sealed class Bloom : PostProcessEffectSettings { }
 
     [Serializable]
     public sealed class Vignette : PostProcessEffectSettings
     {
         public ColorParameter color = new ColorParameter { value = Color.black };
-        public FloatParameter intensity = new FloatParameter { value = 0f };
     }
 
     public sealed class PostProcessProfile : ScriptableObject
@@ -66,16 +54,6 @@ namespace UnityEngine.Rendering.PostProcessing
             settings.Add(effect);
             return effect;
         }
-
-        public PostProcessEffectSettings AddSettings(PostProcessEffectSettings effect)
-        {
-            if (HasSettings(effect.GetType()))
-                throw new InvalidOperationException("Effect already exists in the stack");
-            settings.Add(effect);
-            return effect;
-        }
-
-        public bool HasSettings<T>() where T : PostProcessEffectSettings { return HasSettings(typeof(T)); }
 
         public bool HasSettings(Type type)
         {
@@ -97,7 +75,7 @@ namespace UnityEngine.Rendering.PostProcessing
     [RequireComponent(typeof(Camera))]
     public sealed class PostProcessLayer : MonoBehaviour
     {
-        public enum Antialiasing { None, FastApproximateAntialiasing, SubpixelMorphologicalAntialiasing, TemporalAntialiasing }
+        public enum Antialiasing { None, FastApproximateAntialiasing }
 
         public Antialiasing antialiasingMode = Antialiasing.None;
     }

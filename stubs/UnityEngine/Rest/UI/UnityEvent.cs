@@ -12,19 +12,13 @@ namespace UnityEngine.Events
     {
         // Listeners added from code: Instantiate does not copy them.
         [NonSerialized] internal readonly List<Delegate> calls = new List<Delegate>();
-
-        public void RemoveAllListeners() { calls.Clear(); }
-
-        internal void Remove(Delegate call) { calls.RemoveAll(c => c.Equals(call)); }
     }
 
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { calls.Add(call); }
 
-        public void RemoveListener(UnityAction call) { Remove(call); }
-
-        // Listeners added or removed while invoking take effect from the next Invoke.
+        // Listeners added while invoking take effect from the next Invoke.
         public void Invoke()
         {
             foreach (Delegate call in calls.ToArray())
@@ -35,8 +29,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 
         public void Invoke(T0 arg0)
         {
