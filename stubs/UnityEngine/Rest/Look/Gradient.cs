@@ -1,4 +1,4 @@
-// Stand-in for the game engine (no engine runs here): colour gradients with keys, evaluated as the engine does.
+// Stand-in for the game engine (no engine runs here): colour gradients, as stores of their keys.
 using System;
 using System.Linq;
 
