@@ -1,6 +1,5 @@
 // Stand-in for the game engine (no engine runs here): scenes, their loading and unloading.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
