@@ -108,8 +108,6 @@ namespace UnityEngine
             bool all = IsEngineType(from.GetType());
             foreach (FieldInfo f in Fields(from.GetType(), all))
             {
-                if (!all && f.FieldType.Namespace == "UnityEngine.Events")
-                    continue;
                 if (!all && IsEventType(f.FieldType))
                 {
                     if (f.GetValue(to) == null)
