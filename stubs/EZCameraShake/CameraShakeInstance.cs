@@ -1,4 +1,4 @@
-// Written for this project from its caller (HandheldCameraShake) alone, not from the camera-shake package's published source.
+// Stand-in for the camera-shake package's CameraShakeInstance (no registry here serves the package): written from its caller, HandheldCameraShake, alone.
 using UnityEngine;
 
 namespace EZCameraShake
