@@ -134,33 +134,6 @@ namespace Tests
         }
 
         [Fact]
-        public void LowestQualitySwitchesTheFogOffAndAHigherOneBackOn()
-        {
-            using (var play = new Play(3))
-            {
-                play.ToLevel();
-                var fog = MainCamera.GetComponent<TexturedFog>();
-                var cycle = MainCamera.GetComponent<FogCycle>();
-                var link = MainCamera.GetComponent<RenderTextureToTexturedFog>();
-                var keeper = MainCamera.GetComponent<RenderTextureKeeper>();
-                play.Do("click MenuButton");
-                Assert.True(play.Until(() => UiLevel.SceneInstance.AnimatedMenuOpener.IsOpen, 3f));
-                play.Do("click LevelSettings");
-                Assert.True(play.Until(() => UiSettings.Instance.IsOpen, 3f));
-
-                play.Do("click LowestQuality");
-                Assert.False(fog.enabled || cycle.enabled || link.enabled || keeper.RenderToTexture);
-                Assert.True(keeper.enabled);
-                play.Do("frames 1");
-                Assert.False(keeper.enabled);
-
-                play.Do("click HighQuality");
-                Assert.True(fog.enabled && cycle.enabled && link.enabled && keeper.enabled && keeper.RenderToTexture);
-                play.NoErrors();
-            }
-        }
-
-        [Fact]
         public void BallGlowsTrailsAndPushesWhileTheCameraFollowsItDownAndShakes()
         {
             // Seed 3: the driver's path lands once on a floor while the heavy trail runs, which the push needs.

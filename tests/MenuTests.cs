@@ -215,7 +215,7 @@ namespace Tests
         // Job 11 ----------------------------------------------------------------------------------
 
         [Fact]
-        public void SettingsChangeWhatTheyNameAreSavedOnCloseAndLoadedOnStart()
+        public void SettingsChangeWhatTheyNameAndAreSavedOnClose()
         {
             using (var play = new Play(7))
             {
@@ -251,26 +251,7 @@ namespace Tests
 
                 play.Do("click SettingsClose", "wait 1");
                 Assert.True(PlayerPrefs.HasKey("Settings"));
-
-                using (var again = new Play(7, prefs: play.Prefs))
-                {
-                    Assert.Equal(1f, Settings.Volume);
-                    again.Do("wait 2");
-                    Assert.Equal(0.5f, Settings.Volume);
-                    Assert.False(Settings.SoundEnabled);
-                    Assert.Equal(-80f, MixerVolume(again));
-                    Assert.Equal(Settings.QualityEnum.Low, Settings.Quality);
-                    Assert.Equal(0, QualitySettings.GetQualityLevel());
-                    Assert.Equal(Settings.TouchInputTypeEnum.Joystick, Settings.TouchInputType);
-                    Assert.Equal(Settings.JoystickAxisTypeEnum.Left, Settings.JoystickAxisType);
-                    Assert.Equal(0.35f, Joystick.Anchor);
-                    Assert.Equal(1.5f, Settings.InputSensitivity);
-                    again.Do("tap", "wait 2", "click Settings", "wait 1");
-                    Assert.Equal(0.5f, UiSettings.Instance.VolumeSlider.value);
-                    Assert.Equal(1.5f, UiSettings.Instance.InputSensitivitySlider.value);
-                    Assert.False(UiSettings.Instance.SoundToggle.IsOn);
-                    again.NoErrors();
-                }
+                play.NoErrors();
             }
         }
 
@@ -294,13 +275,16 @@ namespace Tests
 
                 play.Do("click MenuButton", "wait 1", "click LevelSettings");
                 Assert.True(play.Until(() => UiSettings.Instance.IsOpen, 3f));
-                play.Do("click LowestQuality", "frames 5");
+                // The render-texture keeper stops rendering at once and switches itself off a frame later.
+                play.Do("click LowestQuality");
+                Assert.False(cameraObject.GetComponent<RenderTextureKeeper>().RenderToTexture);
+                Assert.True(cameraObject.GetComponent<RenderTextureKeeper>().enabled);
+                play.Do("frames 5");
                 Assert.Equal(0, QualitySettings.GetQualityLevel());
                 Assert.False(vignette.enabled.value);
                 Assert.Equal(0f, noise.GetFloat("_Use4Dimensions"));
                 Assert.Equal(0.5f, noise.GetFloat("_NoiseSpeed"));
                 Assert.All(fog, b => Assert.False(b.enabled));
-                Assert.False(cameraObject.GetComponent<RenderTextureKeeper>().RenderToTexture);
                 Assert.False(layer.enabled);
                 Assert.Equal(PostProcessLayer.Antialiasing.None, layer.antialiasingMode);
                 Assert.False(cameraObject.GetComponent<Camera>().allowMSAA);

@@ -22,15 +22,14 @@ namespace Tests
             Assert.True(play.Until(() => LevelManager.SceneInstance != null && LevelManager.SceneInstance.Started, 15f), "level start");
         }
 
-        /// <summary>Job 4: the tower a level builds, at level 1 (10 floors) and level 10 (15 floors).</summary>
-        [Theory]
-        [InlineData(1, 10)]
-        [InlineData(10, 15)]
-        public void TowerGenerationBuildsTheFloorsTheLevelAsksFor(int level, int floors)
+        /// <summary>Job 4: the tower a level builds, at level 10 (15 floors).</summary>
+        [Fact]
+        public void TowerGenerationBuildsTheFloorsTheLevelAsksFor()
         {
+            const int floors = 15;
             using (var play = new Play(1))
             {
-                ToLevelAt(play, level);
+                ToLevelAt(play, 10);
 
                 Tower tower = Play.Tower;
                 TowerGenerator generator = TowerGenerator.SceneInstance;

@@ -137,6 +137,7 @@ namespace Tests
                     Assert.Equal(Settings.TouchInputTypeEnum.Joystick, Settings.TouchInputType);
                     Assert.Equal(Settings.JoystickAxisTypeEnum.Left, Settings.JoystickAxisType);
                     Assert.Equal(1.5f, Settings.InputSensitivity);
+                    Assert.Equal(0.35f, Joystick.Anchor);
                     float volume;
                     Assert.True(second.Game.Assets.Mixer.GetFloat("Volume", out volume));
                     Assert.Equal(-80f, volume);
@@ -144,6 +145,11 @@ namespace Tests
                     Assert.Equal("Clown", balls.GetData(balls.Selection, balls.SpecificSelectionIndex).Name);
                     second.ToLobbyMenu();
                     Assert.Equal("Clown(Clone)", GameObject.FindGameObjectWithTag("Player").name);
+                    second.Do("click Settings");
+                    Assert.True(second.Until(() => UiSettings.Instance.IsOpen, 3f));
+                    Assert.Equal(0.5f, UiSettings.Instance.VolumeSlider.value);
+                    Assert.Equal(1.5f, UiSettings.Instance.InputSensitivitySlider.value);
+                    Assert.False(UiSettings.Instance.SoundToggle.IsOn);
                     second.NoErrors();
                 }
             }
