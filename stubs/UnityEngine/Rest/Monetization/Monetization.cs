@@ -1,4 +1,4 @@
-// Stand-in for the game engine (no engine runs here): the ad service (Unity Monetization), whose ads finish at once without showing anything.
+// Stand-in for the game engine (no engine runs here): the ad service (Unity Monetization), whose ads show nothing and finish on the next frame.
 using System;
 
 namespace UnityEngine.Monetization
