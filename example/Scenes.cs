@@ -226,7 +226,6 @@ namespace Example
             curtains.Opener = MakeImage("Opener", curtainsObject);
             foreach (Image image in new[] { curtains.Closer, curtains.Opener })
             {
-                image.color = Color.black;
                 image.fillAmount = 0f;
                 image.gameObject.SetActive(false);
             }
@@ -240,7 +239,7 @@ namespace Example
             background.Canvas = canvasObject.AddComponent<Canvas>();
             background.CanvasGroup = canvasObject.AddComponent<CanvasGroup>();
             background.CanvasGroup.alpha = 0f;
-            MakeImage("BackgroundImage", canvasObject).color = new Color(0f, 0f, 0f, 0.6f);
+            MakeImage("BackgroundImage", canvasObject);
             canvasObject.SetActive(false);
         }
 

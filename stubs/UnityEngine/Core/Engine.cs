@@ -417,7 +417,6 @@ namespace UnityEngine
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.inFixedStep = true;
-                Time.fixedTime += Time.fixedDeltaTime;
                 CallAll("FixedUpdate");
                 PhysicsWorld.Step(Time.fixedDeltaTime);
                 RunCoroutines(true);

@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
         public static float time { get; private set; }
-        public static float fixedTime { get; internal set; }
         public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }

@@ -8,7 +8,6 @@ namespace UnityEngine
         AudioClip() { }
 
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length { get { return samples / (float)frequency; } }
 
@@ -20,7 +19,7 @@ namespace UnityEngine
                 throw new ArgumentException("Frequency in created clip must be greater than 0.");
             if (lengthSamples <= 0)
                 throw new ArgumentException("Length of created clip must be larger than 0.");
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 

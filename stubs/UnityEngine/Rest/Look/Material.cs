@@ -82,18 +82,15 @@ namespace UnityEngine
     {
         internal readonly PropertyStore store = new PropertyStore();
 
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
         public Material(Material source)
         {
             if (source == null)
                 throw new ArgumentNullException(nameof(source));
             name = source.name;
-            shader = source.shader;
             store.CopyFrom(source.store);
         }
-
-        public Shader shader { get; set; }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 

@@ -1,4 +1,4 @@
-// Stand-in for the game engine (no engine runs here): textures and render textures, sizes only.
+// Stand-in for the game engine (no engine runs here): textures and render textures, which hold no pixels.
 namespace UnityEngine
 {
     public enum RenderTextureFormat { ARGB32 = 0 }
@@ -6,23 +6,11 @@ namespace UnityEngine
     public class Texture : Object
     {
         protected Texture() { }
-
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
     }
 
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
-        {
-            this.width = width;
-            this.height = height;
-            this.depth = depth;
-            this.format = format;
-        }
-
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { }
 
         public bool Create() { return true; }
         public void Release() { }

@@ -5,18 +5,9 @@ using System.Collections.Generic;
 namespace UnityEngine.Rendering.PostProcessing
 {
     [Serializable]
-    public abstract class ParameterOverride
-    {
-        public bool overrideState;
-    }
-
-    [Serializable]
-    public class ParameterOverride<T> : ParameterOverride
+    public class ParameterOverride<T>
     {
         public T value;
-
-        public ParameterOverride() : this(default(T), false) { }
-        public ParameterOverride(T value, bool overrideState) { this.value = value; this.overrideState = overrideState; }
     }
 
     [Serializable] public sealed class BoolParameter : ParameterOverride<bool> { }
@@ -25,7 +16,7 @@ namespace UnityEngine.Rendering.PostProcessing
     [Serializable]
     public class PostProcessEffectSettings : ScriptableObject
     {
-        public BoolParameter enabled = new BoolParameter { overrideState = true, value = false };
+        public BoolParameter enabled = new BoolParameter();
     }
 
     [Serializable]

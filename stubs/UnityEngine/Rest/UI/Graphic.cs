@@ -3,7 +3,6 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : MonoBehaviour
     {
-        public virtual Color color { get; set; } = Color.white;
     }
 
     public class Image : Graphic
