@@ -265,10 +265,11 @@ namespace Tests
                 Vignette vignette = play.Game.Assets.Profile.GetSetting<Vignette>();
                 GameObject cameraObject = GameObject.Find("MainCamera");
                 PostProcessLayer layer = cameraObject.GetComponent<PostProcessLayer>();
+                RenderTextureKeeper keeper = cameraObject.GetComponent<RenderTextureKeeper>();
                 Behaviour[] fog =
                 {
                     cameraObject.GetComponent<TexturedFog>(), cameraObject.GetComponent<FogCycle>(),
-                    cameraObject.GetComponent<RenderTextureToTexturedFog>(), cameraObject.GetComponent<RenderTextureKeeper>(),
+                    cameraObject.GetComponent<RenderTextureToTexturedFog>(), keeper,
                 };
                 Assert.True(vignette.enabled.value);
                 Assert.Equal(PostProcessLayer.Antialiasing.FastApproximateAntialiasing, layer.antialiasingMode);
@@ -277,8 +278,8 @@ namespace Tests
                 Assert.True(play.Until(() => UiSettings.Instance.IsOpen, 3f));
                 // The render-texture keeper stops rendering at once and switches itself off a frame later.
                 play.Do("click LowestQuality");
-                Assert.False(cameraObject.GetComponent<RenderTextureKeeper>().RenderToTexture);
-                Assert.True(cameraObject.GetComponent<RenderTextureKeeper>().enabled);
+                Assert.False(keeper.RenderToTexture);
+                Assert.True(keeper.enabled);
                 play.Do("frames 5");
                 Assert.Equal(0, QualitySettings.GetQualityLevel());
                 Assert.False(vignette.enabled.value);
@@ -295,7 +296,7 @@ namespace Tests
                 Assert.Equal(1f, noise.GetFloat("_Use4Dimensions"));
                 Assert.Equal(1f, noise.GetFloat("_NoiseSpeed"));
                 Assert.All(fog, b => Assert.True(b.enabled));
-                Assert.True(cameraObject.GetComponent<RenderTextureKeeper>().RenderToTexture);
+                Assert.True(keeper.RenderToTexture);
                 Assert.True(layer.enabled);
                 Assert.Equal(PostProcessLayer.Antialiasing.FastApproximateAntialiasing, layer.antialiasingMode);
                 Assert.True(cameraObject.GetComponent<Camera>().allowMSAA);
