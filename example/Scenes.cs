@@ -456,7 +456,7 @@ namespace Example
             Assets.AddRenderer(floor, assets.FloorMaterial);
 
             // The lift moves its own rigidbody between two fixed marks, so the marks stay put beside
-            // it under a still parent at the origin (Lift reads its local position as a world one).
+            // it under the same parent.
             GameObject liftRoot = Root("LobbyLift");
             GameObject liftObject = Child("Lift", liftRoot, new Vector3(2.6f, -0.5f, 0f));
             Lift lift = liftObject.AddComponent<Lift>();

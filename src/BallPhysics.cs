@@ -86,13 +86,17 @@ public class BallPhysics : MonoBehaviour
 		CalculateCollisions();
 
 		// While the grace period holds after a bounce, the floor checker can still report contact;
-		// TouchingGround is held as it was so the ball does not start a second rebounce before it
+		// TouchingGround is cleared then so the ball does not start a second rebounce before it
 		// leaves.
 		if (CollidedWithGround)
 		{
 			if (!BounceFloorCheckGracePeriod)
 			{
 				TouchingGround = true;
+			}
+			else
+			{
+				TouchingGround = false;
 			}
 		}
 		else

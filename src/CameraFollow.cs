@@ -67,9 +67,9 @@ public class CameraFollow : MonoBehaviour
                 FloorTarget = tower.Floors[tower.CurrentFloor].transform;
             }
 
-            // Near the finish the height is pinned to OffsetFromFinish above the platform and the
-            // camera only ever moves down.
-            if (Mathf.Abs(this.GetHeightDifference(FinishPlatform.position)) < OffsetFromFinish)
+            // Once the follow position comes within OffsetFromFinish of the finish, the height is
+            // pinned to OffsetFromFinish above the platform and the camera only ever moves down.
+            if (Mathf.Abs(Vector3.Dot(Target.position + Offset - FinishPlatform.position, Vector3.up)) < OffsetFromFinish)
             {
                 Vector3 offset = Target.position - FinishPlatform.position + Offset;
                 float height = Vector3.Dot(offset, Vector3.up);

@@ -33,9 +33,9 @@ public class ColliderChecker : MonoBehaviour
         Touching = false;
 
         Colliders.Clear();
-        // OverlapBox takes half extents; TransformVector applies the scale and may give negative
-        // components under mirroring.
-        var cols = Physics.OverlapBox(transform.TransformPoint(Center), transform.TransformVector(Size / 2), transform.rotation);
+        // OverlapBox takes half extents, scaled by the lossy scale only, since the rotation is
+        // passed separately; a mirrored axis may give negative components.
+        var cols = Physics.OverlapBox(transform.TransformPoint(Center), Vector3.Scale(Size / 2, transform.lossyScale), transform.rotation);
         if (cols.Length == 0)
         {
             return;

@@ -53,7 +53,7 @@ public class Lift : MonoBehaviour
             // Example: Speed 1 with a 0.02 s step moves 0.02 units per step.
             liftLocalPosition.y += Speed * directionMult * Time.fixedDeltaTime;
 
-            Vector3 LiftPosition = transform.TransformVector(liftLocalPosition);
+            Vector3 LiftPosition = transform.parent != null ? transform.parent.TransformPoint(liftLocalPosition) : liftLocalPosition;
             RigidBody.MovePosition(LiftPosition);
         }
     }

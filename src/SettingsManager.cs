@@ -172,6 +172,7 @@ public class SettingsManager : MonoBehaviour
     {
         Bloom.enabled.value = DefaultBloomState;
         Vignette.enabled.value = DefaultVignetteState;
+        NoiseMaterial.SetFloat("_NoiseSpeed", DefaultNoiseSpeed);
     }
 
     void OnApplicationQuit()

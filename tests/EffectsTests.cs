@@ -79,7 +79,7 @@ namespace Tests
                 Assert.Same(MainCamera.GetComponent<RenderTextureKeeper>().Output, assets.TexturedFogMaterial.GetTexture("_FogTexture"));
                 var core = Play.Tower.GetComponentInChildren<RendererNoiseMaterial>();
                 var block = new MaterialPropertyBlock();
-                core.Renderer.GetPropertyBlock(block);
+                core.Renderer.GetPropertyBlock(block, core.MaterialIndex);
                 Assert.Equal(core.transform.localToWorldMatrix, block.GetMatrix("_NoiseMatrix"));
 
                 // Down at the finish the camera holds still; every cycle stands at the same depth.
@@ -168,8 +168,8 @@ namespace Tests
                 Assert.True(light && heavy && push && impulse, $"light {light} heavy {heavy} push {push} impulse {impulse}");
                 Assert.Equal(0f, rise);
                 Assert.True(shake > 0.001f);
-                // Pinned 3 above the finish, less the last follow step of the falling ball (a frame's fall at most).
-                AssertNear(Play.Tower.FinishFloorObject.transform.position.y + 3f, root.position.y, 0.25f);
+                // Held 3 above the finish.
+                AssertNear(Play.Tower.FinishFloorObject.transform.position.y + 3f, root.position.y, 0.001f);
                 play.NoErrors();
             }
         }

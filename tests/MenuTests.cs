@@ -97,6 +97,31 @@ namespace Tests
             }
         }
 
+        // The lobby's lift keeps to its marks when its parent is moved and turned.
+        [Fact]
+        public void LiftUnderAMovedAndTurnedParentRunsBetweenItsMarks()
+        {
+            using (var play = new Play(2))
+            {
+                Assert.True(play.Until(() => Play.Lobby != null && Play.Lobby.Initialized));
+                Transform root = GameObject.Find("LobbyLift").transform;
+                root.position = new Vector3(1f, 2f, 0f);
+                root.rotation = Quaternion.Euler(0f, 90f, 0f);
+                Transform lift = root.Find("Lift"), top = root.Find("Top"), bottom = root.Find("Bottom");
+                float low = float.MaxValue, high = float.MinValue;
+                for (int i = 0; i < 180; i++)
+                {
+                    play.Do("frames 1");
+                    low = Mathf.Min(low, lift.position.y);
+                    high = Mathf.Max(high, lift.position.y);
+                    Assert.True(Vector3.Distance(new Vector3(top.position.x, lift.position.y, top.position.z), lift.position) < 0.01f, "under its marks");
+                }
+                Assert.InRange(low, bottom.position.y - 0.05f, bottom.position.y + 0.05f);
+                Assert.InRange(high, top.position.y - 0.05f, top.position.y + 0.05f);
+                play.NoErrors();
+            }
+        }
+
         // Job 3 -----------------------------------------------------------------------------------
 
         [Fact]
@@ -304,6 +329,15 @@ namespace Tests
                 // A second drop to Lowest shuts the render texture down again; the noise speed halves the default once.
                 play.Do("click LowestQuality", "frames 5");
                 Assert.All(fog, b => Assert.False(b.enabled));
+                Assert.Equal(0.5f, noise.GetFloat("_NoiseSpeed"));
+
+                // Saved at Lowest, the persistent scene loaded again: its new manager halves the default once more, not the half.
+                play.Do("click SettingsClose", "wait 1");
+                SceneManager.UnloadSceneAsync(Globals.SceneNames.PersistentObjects);
+                play.Do("frames 2");
+                SceneManager.LoadSceneAsync(Globals.SceneNames.PersistentObjects, LoadSceneMode.Additive);
+                play.Do("frames 5");
+                Assert.Equal(Settings.QualityEnum.Lowest, Settings.Quality);
                 Assert.Equal(0.5f, noise.GetFloat("_NoiseSpeed"));
                 play.NoErrors();
             }

@@ -100,6 +100,40 @@ namespace Tests
             }
         }
 
+        /// <summary>Job 5's bounce rule: a soft bounce leaves the floor while the floor checker still touches it, with no second rebounce.</summary>
+        [Fact]
+        public void ASoftBounceLeavesTheFloorWithoutASecondRebounce()
+        {
+            using (var play = new Play(1))
+            {
+                play.ToLobbyMenu();
+                BallPhysics physics = GameObject.FindGameObjectWithTag("Player").GetComponent<BallPhysics>();
+                physics.BounceForce = 2f;
+                Assert.True(play.Until(() => physics.Rigidbody.velocity.y > 0.5f && physics.FloorChecker.Touching, 3f), "soft bounce");
+                Assert.False(play.Until(() => physics.Rebouncing && physics.Rigidbody.velocity.y > 0.5f, 3f), "second rebounce");
+                play.NoErrors();
+            }
+        }
+
+        /// <summary>Job 5's checkers: a checker turned on its side looks in its own box, not in one turned twice.</summary>
+        [Fact]
+        public void ATurnedCheckerFindsWhatItsOwnBoxMeets()
+        {
+            using (var play = new Play(1))
+            {
+                Assert.True(play.Until(() => Play.Lobby != null && Play.Lobby.Initialized));
+                // A pole 2 high standing on the lobby floor: its box lies along x before the turn.
+                ColliderChecker pole = new GameObject("Pole").AddComponent<ColliderChecker>();
+                pole.Size = new Vector3(2f, 0.1f, 0.1f);
+                pole.transform.position = new Vector3(1.5f, 0.8f, 1.5f);
+                pole.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
+                play.Do("frames 3");
+                Assert.True(pole.Touching);
+                Assert.Equal("LobbyFloor", pole.Colliders.Single().name);
+                play.NoErrors();
+            }
+        }
+
         /// <summary>Job 6: reaching the bottom completes the tower, saves level 2 and reloads the Tower at it.</summary>
         [Fact]
         public void FinishingALevelSavesTheNextAndReloadsAtIt()
