@@ -78,6 +78,7 @@ public class BallSounds : MonoBehaviour
 			if (SpeedPulseVolume > 0)
 			{
 				SpeedPulseVolume -= Time.deltaTime* SpeedSoundDecayRate;
+				SpeedSound.volume = SpeedPulseVolume;
 			} else
 			{
 				SpeedSound.Stop();

@@ -74,10 +74,10 @@ public class BallSpeedGlow : MonoBehaviour
 
     protected IEnumerator WaitAndSetup()
     {
+        yield return null;
+
         if (Initialized == false)
         {
-            yield return null;
-
             SetUp();
         }
     }

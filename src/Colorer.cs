@@ -165,9 +165,10 @@ public class Colorer : MonoBehaviour
                     else
                     {
                         // Random.Range with ints excludes the upper bound, so this steps back
-                        // between 1 and Count-1. A palette of one colour makes this zero, and that
-                        // material keeps its current colour.
+                        // between 1 and Count-1 (1 for a palette of one colour), back inside the
+                        // palette for this material.
                         difference -= UnityEngine.Random.Range(1, colors.Count);
+                        TowerMaterials[i].color = colors[i + difference];
                     }
                 }
             }
@@ -195,10 +196,16 @@ public class Colorer : MonoBehaviour
     }
 
     /// <summary>
-    /// Assumes RecordEditorColors already ran and TowerMaterials has not changed size since then.
+    /// Does nothing before Start has recorded the editor colours; assumes TowerMaterials has not
+    /// changed size since then.
     /// </summary>
     void ResetEditorColors()
     {
+        if (!Initialized)
+        {
+            return;
+        }
+
         for (int i = 0; i < TowerMaterials.Count; i++)
         {
             TowerMaterials[i].color = EditorTowerColors[i];

@@ -47,7 +47,7 @@ public class RenderTextureKeeper : MonoBehaviour
 
     private void OnPostRender()
     {
-        if (!RenderToTexture)
+        if (RenderToTexture)
         {
             // This puts the render texture back to the screen for the user to see it.
             Graphics.Blit(Output, null);
@@ -56,11 +56,12 @@ public class RenderTextureKeeper : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Release frees the GPU memory only. The RenderTexture object itself remains.
+        // Release frees the GPU memory; Destroy removes the RenderTexture object itself.
         if (Output != null)
         {
             // Destroy render texture
             Output.Release();
+            Destroy(Output);
         }
     }
 }

@@ -14,12 +14,12 @@ public class RendererNoiseMaterial : MonoBehaviour
     {
         // Get existing block
         var propertyBlock = new MaterialPropertyBlock();
-        Renderer.GetPropertyBlock(propertyBlock);
+        Renderer.GetPropertyBlock(propertyBlock, MaterialIndex);
 
         // Set value
         NoiseMaterialHelper.SetNoiseMatrix(propertyBlock, Renderer.transform);
 
         // Set block back
-        Renderer.SetPropertyBlock(propertyBlock);
+        Renderer.SetPropertyBlock(propertyBlock, MaterialIndex);
     }
 }

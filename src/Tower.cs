@@ -172,7 +172,7 @@ public class Tower : MonoBehaviour
                     TurnInput = -FuTouchDeltaPositionX / Screen.width * 100f;
                     TurnInput *= TouchTurnSpeed;
                 }
-                else
+                else if (!Settings.MouseSupported || !Input.GetMouseButton(0))
                 {
                     TurnInput = 0f;
                 }

@@ -562,13 +562,13 @@ public class TowerGenerator : MonoBehaviour
                 int finalSize = UnityEngine.Random.Range(minCombined, cappedMax + 1);
 
                 // An odd total's extra piece goes randomly to one side, unless the default side
-                // was already raised to min. Example: total 7, min 3 gives 3 and 4, then one side
-                // gains one more.
+                // was already raised to min. Example: total 7, min 3 gives 3 and 3, then one side
+                // gains the extra piece.
                 int remainder = finalSize % 2;
                 if (finalSize / 2 < min)
                     remainder = 0;
                 int defaultSize = Mathf.Max(finalSize / 2, min);
-                int killSize = finalSize - defaultSize;
+                int killSize = finalSize - defaultSize - remainder;
 
                 if (remainder > 0)
                 {

@@ -42,7 +42,10 @@ public class TurnInputCheck : MonoBehaviour
         if (int.TryParse(SpeedInput.text, out speed))
         {
             Speed = speed;
-            Tower.SceneInstance.TouchTurnSpeed = speed;
+            if (Tower.SceneInstance != null)
+            {
+                Tower.SceneInstance.TouchTurnSpeed = speed;
+            }
             FirstAssignment = true;
         }
     }

@@ -91,8 +91,8 @@ public class UiSettings : MonoBehaviour
         UpdateInputTypeMarker();
         UpdateJoystickAxisMarker();
         InputSensitivitySlider.minValue = Settings.MinInputSenstivity;
-        InputSensitivitySlider.value = Settings.InputSensitivity;
         InputSensitivitySlider.maxValue = Settings.MaxInputSensitivity;
+        InputSensitivitySlider.value = Settings.InputSensitivity;
     }
 
     private void UpdateHotkeys()

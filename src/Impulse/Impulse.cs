@@ -60,7 +60,7 @@ namespace Impulse
 		/// </summary>
 		public void Update()
 		{
-			CurrentTime += Time.deltaTime / ExpandTime;
+			CurrentTime += Time.deltaTime;
 
 			CurrentTime = Mathf.Min(CurrentTime, ExpandTime);
 		}

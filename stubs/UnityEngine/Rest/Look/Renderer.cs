@@ -1,11 +1,13 @@
-// Stand-in for the game engine (no engine runs here): renderers, holding their material and property block.
+// Stand-in for the game engine (no engine runs here): renderers, holding their material and a property block for each material slot.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public class Renderer : Component
     {
         [SerializeField] Material m_Material;
         [System.NonSerialized] Material instance;
-        [System.NonSerialized] MaterialPropertyBlock block;
+        [System.NonSerialized] Dictionary<int, MaterialPropertyBlock> blocks = new Dictionary<int, MaterialPropertyBlock>();
 
         public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
 
@@ -24,22 +26,23 @@ namespace UnityEngine
             set { m_Material = value; }
         }
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
+        public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex)
         {
             if (properties == null)
             {
-                block = null;
+                blocks.Remove(materialIndex);
                 return;
             }
-            block = new MaterialPropertyBlock();
+            var block = new MaterialPropertyBlock();
             block.store.CopyFrom(properties.store);
+            blocks[materialIndex] = block;
         }
 
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
+        public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex)
         {
             if (dest == null)
                 throw new System.ArgumentNullException(nameof(dest));
-            if (block == null)
+            if (!blocks.TryGetValue(materialIndex, out MaterialPropertyBlock block))
                 dest.Clear();
             else
                 dest.store.CopyFrom(block.store);
