@@ -331,7 +331,7 @@ namespace Tests
                 Assert.All(fog, b => Assert.False(b.enabled));
                 Assert.Equal(0.5f, noise.GetFloat("_NoiseSpeed"));
 
-                // Saved at Lowest, the persistent scene loaded again: its new manager halves the default once more, not the half.
+                // Saved at Lowest, the persistent scene loaded again: its new manager halves the default, not the already halved speed.
                 play.Do("click SettingsClose", "wait 1");
                 SceneManager.UnloadSceneAsync(Globals.SceneNames.PersistentObjects);
                 play.Do("frames 2");
