@@ -252,7 +252,7 @@ namespace Example
 
             settings.VolumeSlider = MakeSlider("VolumeSlider", menu, settings.SliderVolumeChange, 0f, 1f, 0f, 400f);
             settings.InputSensitivitySlider = MakeSlider("SensitivitySlider", menu, settings.SliderSensitivityChange,
-                Settings.MinInputSenstivity, Settings.MaxInputSensitivity, 0f, -400f);
+                Settings.MinInputSensitivity, Settings.MaxInputSensitivity, 0f, -400f);
 
             GameObject soundToggle = Ui("SoundToggle", menu, 0f, 300f);
             AddButton(soundToggle, null);

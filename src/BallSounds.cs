@@ -116,10 +116,10 @@ public class BallSounds : MonoBehaviour
 
 	private void OnStartingTouchingGroundListener(BallPhysics ball)
 	{
-		PlayRebounceSoud();
+		PlayRebounceSound();
 	}
 
-	public void PlayRebounceSoud()
+	public void PlayRebounceSound()
 	{
 		if (CurrentRebounceSound != null)
 		{

@@ -13,7 +13,7 @@ public class EnumInfo<TEnum>
     private void FillValues()
     {
         Clear();
-        MethodInfo mi_NullableGetAttribute = typeof(ExtensionMethods).GetMethod("GetString", new[] { typeof(TEnum) });
+        MethodInfo getStringMethod = typeof(ExtensionMethods).GetMethod("GetString", new[] { typeof(TEnum) });
 
         int[] intValues = System.Enum.GetValues(typeof(TEnum)).Cast<int>().ToArray();
         int index = 0;
@@ -21,9 +21,9 @@ public class EnumInfo<TEnum>
         {
             EnumValue ev = new EnumValue();
             ev.Value = intValues[index];
-            if (mi_NullableGetAttribute != null)
+            if (getStringMethod != null)
             {
-                ev.Name = (string)mi_NullableGetAttribute.Invoke(value, new object[] { value });
+                ev.Name = (string)getStringMethod.Invoke(value, new object[] { value });
             }
             else
             {

@@ -41,7 +41,7 @@ public class LevelManager : MonoBehaviour
 
     void Start()
     {
-        OnCompleted += OnCompletedLisener;
+        OnCompleted += OnCompletedListener;
 
         CheckBallProgress();
 
@@ -174,7 +174,7 @@ public class LevelManager : MonoBehaviour
         }
     }
 
-    void OnCompletedLisener(LevelManager self)
+    void OnCompletedListener(LevelManager self)
     {
         // The level only advances when the curtains close, so save and level increase happen
         // behind the curtain before the reload.

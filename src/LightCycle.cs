@@ -29,9 +29,8 @@ public class LightCycle : DepthCycle
 
             // Only Y is replaced, so the X and Z tilt set in the editor are kept.
             Vector3 angle = transform.localRotation.eulerAngles;
-            angle.y = Mathf.Lerp(StartAngle, EndAngle, CyclePercent);
-            Quaternion antdak = Quaternion.Euler(angle);
-            transform.localRotation = antdak;
+            angle.y = currentAngle;
+            transform.localRotation = Quaternion.Euler(angle);
 
             Light.intensity = currentIntensity;
             Light.shadowStrength = currentShadowStrength;

@@ -87,7 +87,7 @@ public static class Settings
     /// <summary>
     /// Bounds for InputSensitivity; the shown code does not clamp to them.
     /// </summary>
-    public static float MinInputSenstivity = 0.5f;
+    public static float MinInputSensitivity = 0.5f;
     public static float MaxInputSensitivity = 2f;
     public static bool MouseSupported = false;
     public static bool TouchSupported = false;

@@ -222,16 +222,16 @@ public class TowerGenerator : MonoBehaviour
     /// </summary>
     private void BuildFloor()
     {
-        GameObject floorObl = BuildFloorObject();
+        GameObject floorObject = BuildFloorObject();
 
         Vector3 pos = Vector3.zero;
         pos.y = -(CurrentFloor * FloorHeight);
-        floorObl.transform.localPosition = pos;
+        floorObject.transform.localPosition = pos;
 
-        Floor floor = floorObl.GetComponent<Floor>();
+        Floor floor = floorObject.GetComponent<Floor>();
         floor.PlayFloor = true;
 
-        BuildCore(floorObl.transform);
+        BuildCore(floorObject.transform);
 
         // With 11.25 degrees per piece this gives 32 pieces per ring.
         int maxPieces = (int)(360 / OnePlatformDegrees);
@@ -241,15 +241,15 @@ public class TowerGenerator : MonoBehaviour
         // The ring opens with a gap so the last platform cannot run into the first. The walk stops
         // once the piece count reaches a full ring.
         int minFirstGapAmount = GetRandomGapSize();
-        int minFirstGapAngle = minFirstGapAmount;
-        startingAngle = startingPos - (minFirstGapAngle * OnePlatformDegrees);
+        int usedPieces = minFirstGapAmount;
+        startingAngle = startingPos - (usedPieces * OnePlatformDegrees);
 
-        while (minFirstGapAngle < maxPieces)
+        while (usedPieces < maxPieces)
         {
 
-            int remainingPieces = maxPieces - minFirstGapAngle;
+            int remainingPieces = maxPieces - usedPieces;
             int remainingPiecesAfterMinGap = maxPieces - minFirstGapAmount;
-            // A platform never reaches past the end of the ring; since minFirstGapAngle already
+            // A platform never reaches past the end of the ring; since usedPieces already
             // includes the first gap, the first term never binds.
             int maxPiecesForPlatform = Mathf.Min(remainingPiecesAfterMinGap, remainingPieces);
 
@@ -258,7 +258,7 @@ public class TowerGenerator : MonoBehaviour
 
             //Generate platform
             BuildPlatform(platformSize, startingAngle, floor.PlatformsContainer);
-            minFirstGapAngle += platformSize;
+            usedPieces += platformSize;
 
             // Only the first platform of floor 0 fixes where the ball starts.
             if (!TowerStartAngleSet && CurrentFloor == 0)
@@ -291,8 +291,8 @@ public class TowerGenerator : MonoBehaviour
 
             //Puts a random gap
             int gapSize = GetRandomGapSize();
-            minFirstGapAngle += gapSize;
-            startingAngle = startingPos - (minFirstGapAngle * OnePlatformDegrees);
+            usedPieces += gapSize;
+            startingAngle = startingPos - (usedPieces * OnePlatformDegrees);
         }
 
         // Increment last: position, kill chances and start angle all read the floor index being
@@ -312,34 +312,34 @@ public class TowerGenerator : MonoBehaviour
 
     private GameObject BuildFloorObject(string name)
     {
-        GameObject floorOblo = Instantiate(Floor, transform);
-        floorOblo.name = name;
-        floorOblo.transform.localPosition = Vector3.zero;
-        return floorOblo;
+        GameObject floorObject = Instantiate(Floor, transform);
+        floorObject.name = name;
+        floorObject.transform.localPosition = Vector3.zero;
+        return floorObject;
     }
 
     private void BuildStart()
     {
-        GameObject floorOblo = BuildFloorObject("StartFloor");
+        GameObject floorObject = BuildFloorObject("StartFloor");
 
         Vector3 pos = Vector3.zero;
         pos.y += FloorHeight;
-        floorOblo.transform.localPosition = pos;
+        floorObject.transform.localPosition = pos;
 
-        BuildCore(floorOblo.transform);
-        BuildRoundPlatform(floorOblo.transform);
+        BuildCore(floorObject.transform);
+        BuildRoundPlatform(floorObject.transform);
     }
 
     private void BuildFinish()
     {
-        GameObject floorOblo = BuildFloorObject("FinishFloor");
+        GameObject floorObject = BuildFloorObject("FinishFloor");
 
         Vector3 pos = Vector3.zero;
         pos.y -= Floors * FloorHeight;
-        floorOblo.transform.localPosition = pos;
+        floorObject.transform.localPosition = pos;
 
-        BuildCore(floorOblo.transform);
-        BuildRoundPlatform(floorOblo.transform);
+        BuildCore(floorObject.transform);
+        BuildRoundPlatform(floorObject.transform);
     }
 
     private void BuildCore()
@@ -408,10 +408,10 @@ public class TowerGenerator : MonoBehaviour
 
     private void BuildBar(Vector3 localPosition, float angle, Transform transform)
     {
-        GameObject barObl = Instantiate(AdjustedBarPrefab, transform);
-        barObl.transform.localPosition = localPosition;
-        barObl.transform.localRotation = Quaternion.Euler(0, angle, 0);
-        barObl.SetActive(true);
+        GameObject barObject = Instantiate(AdjustedBarPrefab, transform);
+        barObject.transform.localPosition = localPosition;
+        barObject.transform.localRotation = Quaternion.Euler(0, angle, 0);
+        barObject.SetActive(true);
     }
 
     private void BuildBars(float heightPosition)

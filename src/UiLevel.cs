@@ -98,7 +98,7 @@ public class UiLevel : MonoBehaviour
             // The tower is stopped while the menu is up and resumed at the close's halfway point.
             LevelManager.TrySetTowerTurning(false);
 
-            OpneMenuWindow();
+            OpenMenuWindow();
         }
     }
 
@@ -118,7 +118,7 @@ public class UiLevel : MonoBehaviour
         MenuHalfwayClosed = true;
     }
 
-    private void OpneMenuWindow()
+    private void OpenMenuWindow()
     {
         if (AnimatedMenuOpener.Opening == false && AnimatedMenuOpener.IsOpen == false)
         {
@@ -172,7 +172,7 @@ public class UiLevel : MonoBehaviour
     private void SettingsOnHalfwayExitListener(AnimationEventHelpers sender)
     {
         UiSettings.AnimationEvents.OnHalfway -= SettingsOnHalfwayExitListener;
-        OpneMenuWindow();
+        OpenMenuWindow();
     }
 
     private void OpenBallMenu()
@@ -209,7 +209,7 @@ public class UiLevel : MonoBehaviour
     private void BallMenuOnHalfwayExitListener(AnimationEventHelpers sender)
     {
         UiBallMenu.AnimatedOpener.AnimationEvents.OnHalfway -= BallMenuOnHalfwayExitListener;
-        OpneMenuWindow();
+        OpenMenuWindow();
     }
 
     public void ButtonOpenMenu()

@@ -90,7 +90,7 @@ public class UiSettings : MonoBehaviour
         UpdateQualityMarker();
         UpdateInputTypeMarker();
         UpdateJoystickAxisMarker();
-        InputSensitivitySlider.minValue = Settings.MinInputSenstivity;
+        InputSensitivitySlider.minValue = Settings.MinInputSensitivity;
         InputSensitivitySlider.maxValue = Settings.MaxInputSensitivity;
         InputSensitivitySlider.value = Settings.InputSensitivity;
     }
