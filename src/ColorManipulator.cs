@@ -42,7 +42,7 @@ public static class ColorManipulator
         {
             finalColor += colors[i];
         }
-        finalColor /= (float)size;
+        finalColor /= size;
 
         return finalColor;
     }

@@ -17,26 +17,26 @@ public class GameManager
 
     public static bool Suspended = false;
 
-    public static ObscuredInt64 Level = (ObscuredInt64)1L;
+    public static ObscuredInt64 Level = 1L;
     public static double TimePlayedSinceAd = 0;
 
     /// <summary>
     /// Only the Level and TimePlayedSinceAd values are stored. Other statics reset on each launch.
     /// </summary>
-    private class SaveContent : global::Pelrolor.SaveContent
+    private class SaveContent : Pelrolor.SaveContent
     {
         public long Level = 1;
         public double TimePlayedSinceAd;
 
         public override void SetFrom()
         {
-            Level = (long)GameManager.Level;
+            Level = GameManager.Level;
             TimePlayedSinceAd = GameManager.TimePlayedSinceAd;
         }
 
         public override void FillTo()
         {
-            GameManager.Level = (ObscuredInt64)Level;
+            GameManager.Level = Level;
             GameManager.TimePlayedSinceAd = TimePlayedSinceAd;
         }
     }
@@ -48,7 +48,7 @@ public class GameManager
         string serializedData = JsonConvert.SerializeObject(saveContent);
 
         // Load applies Unshuffle before deserializing, so the two steps must stay paired.
-        serializedData = global::Pelrolor.Encryption.Shuffle(serializedData);
+        serializedData = Encryption.Shuffle(serializedData);
 
         PlayerPrefs.SetString(SaveKey, serializedData);
 
@@ -66,7 +66,7 @@ public class GameManager
         // With no save, the defaults stay: level 1 and no play time.
         if (serializedData != null)
         {
-            serializedData = global::Pelrolor.Encryption.Unshuffle(serializedData);
+            serializedData = Encryption.Unshuffle(serializedData);
             SaveContent deserializedData = JsonConvert.DeserializeObject<SaveContent>(serializedData);
             deserializedData.FillTo();
         }

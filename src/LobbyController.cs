@@ -53,8 +53,8 @@ public class LobbyController : MonoBehaviour
         TapPanel.SetActive(false);
 
         // Store instances
-        UiBallMenu = global::UiBallMenu.Instance;
-        UiSettings = global::UiSettings.Instance;
+        UiBallMenu = UiBallMenu.Instance;
+        UiSettings = UiSettings.Instance;
 
         // Trigger level and main menu open
         OpenLevel();

@@ -32,8 +32,8 @@ public class UiLevel : MonoBehaviour
 
     private void Start()
     {
-        LevelManager = global::LevelManager.SceneInstance;
-        UiSettings = global::UiSettings.Instance;
+        LevelManager = LevelManager.SceneInstance;
+        UiSettings = UiSettings.Instance;
     }
 
     private void Update()
@@ -144,7 +144,7 @@ public class UiLevel : MonoBehaviour
             return;
 
         InSubmenu = true;
-        UiSettings = global::UiSettings.Instance;
+        UiSettings = UiSettings.Instance;
         AnimatedMenuOpener.AnimationEvents.OnHalfway += MenuToSettingsOnHalfwayExitListener;
         CloseMenuWindow();
     }
@@ -181,7 +181,7 @@ public class UiLevel : MonoBehaviour
             return;
 
         InSubmenu = true;
-        UiBallMenu = global::UiBallMenu.Instance;
+        UiBallMenu = UiBallMenu.Instance;
         AnimatedMenuOpener.AnimationEvents.OnHalfway += MenuToBallMenuOnHalfwayExitListener;
         CloseMenuWindow();
     }
