@@ -126,11 +126,7 @@ public class BallSounds : MonoBehaviour
 			CurrentRebounceSound.Stop();
 		}
 
-		List<AudioSource> sounds;
-
-		sounds = LightSounds;
-
-		CurrentRebounceSound = sounds.GetRandom();
+		CurrentRebounceSound = LightSounds.GetRandom();
 
 		UpdatePitch();
 
@@ -228,9 +224,7 @@ public class BallSounds : MonoBehaviour
 			}
 		}
 
-		float pitch = Pitch;
-
-		CurrentRebounceSound.pitch = pitch;
+		CurrentRebounceSound.pitch = Pitch;
 		CurrentRebounceSound.volume = PitchVolume;
 	}
 

@@ -299,11 +299,9 @@ public class BallSpeedGlow : MonoBehaviour
         float maxColorComponent = color.maxColorComponent;
         if (maxColorComponent > 1)
         {
-            Color outColor = color;
-            float alpha = outColor.a;
-            outColor /= maxColorComponent;
-            outColor.a = alpha;
-            color = outColor;
+            float alpha = color.a;
+            color /= maxColorComponent;
+            color.a = alpha;
         }
 
         return color;

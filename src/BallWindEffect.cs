@@ -58,7 +58,6 @@ public class BallWindEffect : MonoBehaviour
         yield return StartCoroutine( WaitForGameStart() );
 
         BallPhysics.OnStartingTouchingGround += OnStartingTouchingGroundListener;
-        var tower = Tower.SceneInstance;
 
         Initialized = true;
     }

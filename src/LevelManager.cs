@@ -102,9 +102,7 @@ public class LevelManager : MonoBehaviour
 
     void StartLevel()
     {
-        TowerGenerator towerGenerator = TowerGenerator.SceneInstance;
         Tower tower = Tower.SceneInstance;
-        Transform towerTransform = tower.transform;
 
         Transform groundFloorTransform = tower.Floors[0].transform;
 
@@ -153,7 +151,6 @@ public class LevelManager : MonoBehaviour
     {
         Ball.OnDeath -= BallOnDeathListener;
 
-        Tower tower = Tower.SceneInstance;
         TrySetTowerTurning(false);
     }
 

@@ -8,8 +8,7 @@ namespace Pelrolor
     {
         public static bool IsPlaying(this Animator animator)
         {
-            bool res = animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1;
-            return res;
+            return animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1;
         }
 
         public static bool IsPlaying(this Animator animator, string stateName)

@@ -17,12 +17,9 @@ namespace Pelrolor
                 if (mouseDown) touchPosition = Input.mousePosition.x;
                 float touchPosition01 = touchPosition / Screen.width;
                 
-                float deadZone = Deadzone;
-                float halfDeadZone = deadZone / 2;
-                float zoneInput = ActiveZone;
-                float halfZoneInput = zoneInput / 2;
-                float anchor = Anchor;
-                float offset = touchPosition01 - anchor;
+                float halfDeadZone = Deadzone / 2;
+                float halfZoneInput = ActiveZone / 2;
+                float offset = touchPosition01 - Anchor;
                 if (Mathf.Abs(offset) > halfDeadZone)
                 {
                     input = Mathf.Clamp((offset - Mathf.Sign(offset) * halfDeadZone) / (halfZoneInput - halfDeadZone), -1, 1);
