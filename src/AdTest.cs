@@ -11,7 +11,7 @@ using UnityEngine.Monetization;
 /// </summary>
 public class AdTest : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Text GameTimeText;
     public Text SupportedText;
     public Text AdText;

@@ -8,12 +8,12 @@ using UnityEngine.Monetization;
 /// </summary>
 public class AdsPlacement : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public string PlacementId = "video";
     public int RequestsToWaitForAd = 1;
     public float RequestRepeatDelay = 0.25f;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public ShowResult LatestResult;
 
     private bool Waiting = false;

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class AngelBehaviour : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Ball Ball;
     public Transform WingTransform;
     public Transform NoSpeedWingTransform;

@@ -5,10 +5,10 @@ using UnityEngine;
 
 public class AudioSourceTimeLine : MonoBehaviour
 {
-    [Header("Optionally editor filled values")]
+    [Header(EditorAttentionHeaders.OptionallyEditorFilledValues)]
     public List<TimeLineElementStruct> TimeLineElements;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public bool Finished;
 
     private List<TimeLineElementStruct> UnplayedElements;

@@ -8,7 +8,7 @@ public class Ball : MonoBehaviour, IKillable
 {
 	public event EventWithSelf<Ball> OnDeath;
 
-	[Header("Editor filled values")]
+	[Header(EditorAttentionHeaders.EditorFilledValues)]
 	public BallPhysics Physics;
 	public BallFloorBreakerSkill FloorBreakerSkill;
 

@@ -8,12 +8,12 @@ using UnityEngine;
 /// </summary>
 public class BallColorer : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Material Material;
     public Material WindMaterial;
     public Material SpiralMaterial;
 
-    [Header("For watching and editor")]
+    [Header(EditorAttentionHeaders.ForWatchingAndEditor)]
     public BallSpeedGlow SpeedGlow;
 
     public Color EditorBallColor;

@@ -9,10 +9,10 @@ public class BallFloorBreakerSkill : MonoBehaviour
 {
 	public event EventWithSelf<BallFloorBreakerSkill> OnFloorBreakStart;
 
-	[Header("Editor filled values")]
+	[Header(EditorAttentionHeaders.EditorFilledValues)]
 	public int BreakFloorAt = 3;
 
-	[Header("For watching purposes")]
+	[Header(EditorAttentionHeaders.ForWatchingPurposes)]
 	public int FloorsDropped;
 	public bool SkillActive;
 

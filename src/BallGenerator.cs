@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class BallGenerator : MonoBehaviour
 {
-	[Header("For watching purposes")]
+	[Header(EditorAttentionHeaders.ForWatchingPurposes)]
 	public bool Initialized;
 
 	void Start()

@@ -14,7 +14,7 @@ public class BallPhysics : MonoBehaviour
 	public event EventWithSelf<BallPhysics> OnStartingTouchingGround;
 	public event EventWithSelf<BallPhysics> OnEndingTouchingGround;
 
-	[Header("Editor filled values")]
+	[Header(EditorAttentionHeaders.EditorFilledValues)]
 	public Rigidbody Rigidbody;
 	public SphereCollider SphereCollider;
 	public ColliderChecker FloorChecker;
@@ -23,7 +23,7 @@ public class BallPhysics : MonoBehaviour
 	public BounceAnimTypeEnum BounceAnimationType;
 	public BounceAnimProgressionEnum BounceProgressionType;
 
-	[Header("For watching and editor")]
+	[Header(EditorAttentionHeaders.ForWatchingAndEditor)]
 	public float BounceForce = 5;
 	public float MaxUpSpeed = 5;
 	public float MaxDownSpeed = 20;
@@ -40,7 +40,7 @@ public class BallPhysics : MonoBehaviour
 	public float RebounceCooldownFrames = 1; // That number of frames to skip rebounding
 	public bool Live = true; // A ball that isn't live won't be bounced when touching the ground, nor it will move
 
-	[Header("For watching purposes")]
+	[Header(EditorAttentionHeaders.ForWatchingPurposes)]
 	public bool CollidedWithGround;
 	public bool CollidedWithRightWall;
 	public bool CollidedWithLeftWall;

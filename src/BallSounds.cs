@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class BallSounds : MonoBehaviour
 {
-	[Header("Editor filled values")]
+	[Header(EditorAttentionHeaders.EditorFilledValues)]
 	public BallPhysics Ball;
 	public BallFloorBreakerSkill FloorBreakerSkill;
 	public BallWindEffect WindEffect;
@@ -24,7 +24,7 @@ public class BallSounds : MonoBehaviour
 	public int Repeats = 0;
 	public int KeepingChangeDirection = 0;
 
-	[Header("For watching purposes")]
+	[Header(EditorAttentionHeaders.ForWatchingPurposes)]
 	public float Pitch = 1;
 	public int CurrentChangeDirection = 0;
 	private AudioSource CurrentRebounceSound;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class BallSpawnEffect : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public AudioSourceTimeLine AudioSourceTimeLine;
     public GameObject EffectRoot;
 

@@ -9,10 +9,10 @@ public class BallSpawner : MonoBehaviour
 {
 	public event EventWithSelf<BallSpawner> OnBallSpawned;
 
-	[Header("Editor filled values")]
+	[Header(EditorAttentionHeaders.EditorFilledValues)]
 	public float BallSpawnDelay = 0.1f;
 	public float StartBounceForce = 1;
-	[Header("Optionally editor filled values")]
+	[Header(EditorAttentionHeaders.OptionallyEditorFilledValues)]
 	public GameObject SpawnEffectPrefab; // Optional
 
 	void Start()

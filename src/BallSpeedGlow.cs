@@ -18,7 +18,7 @@ public class BallSpeedGlow : MonoBehaviour
     public Material ImpulseMaterial;
     public string ImpulseMaterialColorProperty;
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public float StartGlowAtSpeed = 4;
     public float MaxGlowAtSpeed = 12;
 
@@ -33,11 +33,11 @@ public class BallSpeedGlow : MonoBehaviour
 
     public List<ParticleSystem> SpiralEffect = new List<ParticleSystem>();
 
-    [Header("Optionally editor filled values")]
+    [Header(EditorAttentionHeaders.OptionallyEditorFilledValues)]
     public ParticleSystem LightWindEffect;
     public ParticleSystem HeavyWindEffect;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public Material BallMaterial;
     public Material WindMaterial;
     public Material SpiralMaterial;

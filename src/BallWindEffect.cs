@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class BallWindEffect : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Ball Ball;
     public BallPhysics BallPhysics;
     public BallFloorBreakerSkill FloorBreakerSkill;
@@ -26,7 +26,7 @@ public class BallWindEffect : MonoBehaviour
 
     public ParticleSystem SpiralEffect;
     
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public bool Initialized;
 
     public bool LightTrailPlaying;

@@ -15,11 +15,11 @@ public class BallsDataManager : MonoBehaviour
 
 	public static BallsDataManager Instance { get; private set; }
 
-	[Header("Editor filled values")]
+	[Header(EditorAttentionHeaders.EditorFilledValues)]
 	public List<BallData> DefaultBallsData = new List<BallData>();
 	public List<BallData> ProgressBallsData = new List<BallData>();
 
-	[Header("For watching purposes")]
+	[Header(EditorAttentionHeaders.ForWatchingPurposes)]
 	public SelectionEnum Selection;
 	public bool SpecificSelection;
 	public int SpecificSelectionIndex = -1;

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class CameraFollow : MonoBehaviour
 {
-    [Header("For watching and editor")]
+    [Header(EditorAttentionHeaders.ForWatchingAndEditor)]
     public Transform Target;
     public Vector3 Offset;
 
@@ -15,7 +15,7 @@ public class CameraFollow : MonoBehaviour
 
     public float OffsetFromFinish = 3;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public Transform FloorTarget;
     public Transform FinishPlatform;
 

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class ClownBehaviour : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public GameObject ModelRoot;
 
     public GameObject RightEye;
@@ -16,7 +16,7 @@ public class ClownBehaviour : MonoBehaviour
     public float BlinkCompression = 0.5f;
     public float BlinkSpeed = 1;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public float BlinkTime;
 
     public float CurrentBlinkTime;

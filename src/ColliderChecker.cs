@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class ColliderChecker : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Vector3 Center = Vector3.zero;
     public Vector3 Size = Vector3.one;
     public List<Collider> CollidersToIgnore = new List<Collider>();

@@ -9,7 +9,7 @@ using UnityEngine.Rendering.PostProcessing;
 /// </summary>
 public class Colorer : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public SkyboxCycle SkyboxCycle;
     public Material BallMaterial;
     public Material ImpulseMaterial;
@@ -18,7 +18,7 @@ public class Colorer : MonoBehaviour
 
     public List<Material> TowerMaterials = new List<Material>();
 
-    [Header("For watching and editor")]
+    [Header(EditorAttentionHeaders.ForWatchingAndEditor)]
     public float EmberBrightness = 0.5f; 
     public float VignetteStrength = 0.75f;
     public bool Initialized { get; private set; }

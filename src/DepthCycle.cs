@@ -8,14 +8,14 @@ using UnityEngine;
 /// </summary>
 public class DepthCycle : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Camera Camera;
 
-    [Header("For watching and editor")]
+    [Header(EditorAttentionHeaders.ForWatchingAndEditor)]
     [Range(0f, 1f)]
     public float CyclePercent;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public bool SetupDone;
     public float TopPosition;
     public float BottomPosition;

@@ -1,6 +1,5 @@
 /// <summary>
-/// The Header attributes repeat these texts as literals, so editing a constant here does not change
-/// them.
+/// The Header texts that group a script's fields in the inspector by who fills them.
 /// </summary>
 public static class EditorAttentionHeaders
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class ElectricityEffectHelper : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public ParticleSystem ParticleSystem;
 
 

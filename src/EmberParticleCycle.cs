@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class EmberParticleCycle : DepthCycle
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public ParticleSystem ParticleSystem;
     public float StartEmissionRate;
     public float EndEmissionRate;

@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public class Floor : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Transform PlatformsContainer;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public bool PlayFloor;
     public bool Completed;
     public bool Destroyed;

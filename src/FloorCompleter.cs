@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class FloorCompleter : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Floor Floor;
 
     private void OnTriggerEnter(Collider other)

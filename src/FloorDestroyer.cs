@@ -10,7 +10,7 @@ using Pelrolor;
 /// </summary>
 public class FloorDestroyer : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public float MinLifeTime = 1f;
     public float MaxLifeTime = 4f;
     public float MinExplosionForce = 200f;
@@ -19,7 +19,7 @@ public class FloorDestroyer : MonoBehaviour
     public float ExplosionOffset = -0.1f;
     public string ExplosionLayer = "NoCollision";
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public bool Initialized = false;
 
     void Start()

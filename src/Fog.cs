@@ -9,7 +9,7 @@ using UnityEngine;
 [ImageEffectAllowedInSceneView]
 public class Fog : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Material Material;
     public Color Color = Color.white;
     public float DepthStart;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class FogCycle : DepthCycle
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public TexturedFog Fog;
 
     public float StartDepth;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class FogRenderTextureSettingsLinker : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public RenderTextureKeeper RenderTextureKeeper;
 
     private int OffSwitchStep = 0;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class FogSettingsLinker : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public TexturedFog TexturedFog;
     public FogCycle FogCycle;
     public RenderTextureToTexturedFog RenderTextureLinker;

@@ -9,7 +9,7 @@ using EZCameraShake;
 /// </summary>
 public class HandheldCameraShake : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public CameraShaker CameraShaker;
 
     void Start()

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class HippieHeadband : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Ball Ball;
     
     public float OffsetAtMaxSpeed = 0.1f;

@@ -9,10 +9,10 @@ using UnityEngine;
 /// </summary>
 public class ImpulseTester : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public ImpulseMaterialHelper ImpulseMaterialHelper;
 
-    [Header("For watching and editor")]
+    [Header(EditorAttentionHeaders.ForWatchingAndEditor)]
     public BallPhysics Ball;
 
     public List<Impulse.Impulse> Impulses = new List<Impulse.Impulse>();

@@ -10,7 +10,7 @@ public class LevelAssembler : MonoBehaviour
 {
     public static LevelAssembler SceneInstance { get; private set; }
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public bool Assembled;
 
     /// <summary>

@@ -10,13 +10,13 @@ using UnityEngine.EventSystems;
 /// </summary>
 public class LevelManager : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public BallGenerator BallGenerator;
     public BallSpawner BallSpawner;
 
     public GameObject LevelCompleteEffectPrefab;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public bool Initialized;
     public bool Started;
     public bool SpawningStarted;

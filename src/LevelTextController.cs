@@ -17,7 +17,7 @@ public class LevelTextController : MonoBehaviour
     public float EnterBackgroundAfterSeconds = 2;
     public float ExitBackgroundAfterSeconds = 5;
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Canvas Canvas;
     public Animator Animator;
     public TextMeshProUGUI TextMeshProText;

@@ -5,12 +5,12 @@ using UnityEngine;
 /// </summary>
 public class Lift : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Transform Top;
     public Transform Bottom;
     public DirectionEnum Direction;
 
-    [Header("For watching and editor")]
+    [Header(EditorAttentionHeaders.ForWatchingAndEditor)]
     public float Speed = 1f;
     public bool Moving = true;
 

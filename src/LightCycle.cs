@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class LightCycle : DepthCycle
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Light Light;
 
     public float StartAngle;

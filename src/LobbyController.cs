@@ -12,7 +12,7 @@ public class LobbyController : MonoBehaviour
     private static string TriggerEnter = "Enter";
     private static string TriggerExit = "Exit";
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Animator CameraAnimator;
     public GameObject TapPanel;
     public GameObject ButtonPanel;
@@ -22,7 +22,7 @@ public class LobbyController : MonoBehaviour
     public BallSpawner BallSpawner;
     public LobbyRegistration ImpulseRegistration;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public bool Initialized;
     public bool InLobby;
     public bool MenuOpen;

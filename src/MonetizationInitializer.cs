@@ -9,12 +9,12 @@ public class MonetizationInitializer : MonoBehaviour
     /// </summary>
     public static bool Supported = true;
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public string GooglePlayStoreGameId = "1234567";
     public string AppleAppStoreGameId = "1234567";
     public bool TestMode = true;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public string GameId = "1234567";
 
     private void Start()

@@ -9,7 +9,7 @@ public class MonetizationManager : MonoBehaviour
     /// </summary>
     public static MonetizationManager Instance { get; private set; }
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public double AdInterval = 300;
     public List<AdsPlacement> AdsPlacements;
 

@@ -5,7 +5,7 @@ public class MusicMixer : MonoBehaviour
 {
     private static bool Instanced;
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public List<AudioSource> MusicList = new List<AudioSource>();
 
     private AudioSource CurrentMusic;

@@ -8,7 +8,7 @@ public class NoiseMaterialHelper : MonoBehaviour
 {
     private static string MatrixKey = "_NoiseMatrix";
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Material Material;
 
     private void Start()

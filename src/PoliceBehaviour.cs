@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class PoliceBehaviour : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Ball Ball;
     public BallSpeedGlow SpeedGlow;
 

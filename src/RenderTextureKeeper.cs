@@ -8,10 +8,10 @@ using UnityEngine.Rendering;
 public class RenderTextureKeeper : MonoBehaviour
 {
     public int SizeDivider = 1;
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public bool RenderToTexture;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public RenderTexture Output;
 
     private Camera Camera;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class RenderTextureToTexturedFog : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public RenderTextureKeeper RenderTextureKeeper;
     public TexturedFog TexturedFog;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class RendererNoiseMaterial : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Renderer Renderer;
     public int MaterialIndex;
 

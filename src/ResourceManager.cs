@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class ResourceManager : MonoBehaviourSingletonBase<ResourceManager>
 {
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     [SerializeField]
     private bool _Initialized;
 

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class RubbleParticleBehaviour : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public ParticleSystem ParticleSystem;
 
     // Start is called before the first frame update

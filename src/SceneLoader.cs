@@ -9,7 +9,7 @@ public class SceneLoader : MonoBehaviour
     /// </summary>
     public static SceneLoader Instance;
 
-    [Header("For watching and editor")]
+    [Header(EditorAttentionHeaders.ForWatchingAndEditor)]
     public bool Paused;
 
     public event EventWithSelf<SceneLoader> OnUnload;

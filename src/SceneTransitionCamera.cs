@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class SceneTransitionCamera : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Camera Camera;
 
     public bool Active

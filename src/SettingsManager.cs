@@ -9,7 +9,7 @@ using static Settings;
 /// </summary>
 public class SettingsManager : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public UnityEngine.Audio.AudioMixer AudioMixer;
     public PostProcessProfile PostProcessingProfile;
     public Material NoiseMaterial;

@@ -6,10 +6,10 @@ using UnityEngine;
 /// </summary>
 public class SkyboxCycle : DepthCycle
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Skybox Skybox;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public Material Material;
     public bool Initialized;
 

@@ -9,10 +9,10 @@ using System.Linq;
 /// </summary>
 public class Tower : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public FloorDestroyer FloorDestroyer;
 
-    [Header("For watching and editor")]
+    [Header(EditorAttentionHeaders.ForWatchingAndEditor)]
     public float MouseTurnSpeed = 2f;
     public float TouchTurnSpeed = 10f;
     public float JoystickTurnSpeed = 200f;
@@ -20,7 +20,7 @@ public class Tower : MonoBehaviour
     public bool TurningRightAllowed = true;
     public bool TurningLeftAllowed = true;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public bool TurningAllowed = false;
     public int CurrentFloor;
     public int FloorCount;

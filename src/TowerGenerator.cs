@@ -41,7 +41,7 @@ public class TowerGenerator : MonoBehaviour
         public int PieceSize;
     }
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
 
     public GameObject Platform1;
     public GameObject Platform2;
@@ -58,7 +58,7 @@ public class TowerGenerator : MonoBehaviour
     public Tower Tower;
     public List<Material> MaterialChoices = new List<Material>();
 
-    [Header("For watching and editor")]
+    [Header(EditorAttentionHeaders.ForWatchingAndEditor)]
 
     public int MinFloorCount = 10;
     public int MaxFloorCount = 40;
@@ -95,7 +95,7 @@ public class TowerGenerator : MonoBehaviour
     public float MaxCoreWidth = 1;
     public float KillPlatformChance = 0.33f;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
 
     public int Floors = 20; //Makes you able to see the floor count in editor
     private List<PlatformPieceStruct> PlatformPrefabs = new List<PlatformPieceStruct>();

@@ -5,7 +5,7 @@ using UnityEngine;
 public class TowerSounds : MonoBehaviour
 {
     public float PlatformCompletePitchHighener = 0.5f;
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public AudioSource PlatformCompletedSound;
     public float CompletedSoundDelay = 0.5f;
     public AudioSource CompleteSound;

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class TowerVisibilityCuller : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public int KeepCompletedFloorsActive = 1;
     public int ActiveFloors = 5;            //Floors active
     public int ActiveColliderFloors = 2;    //Floors with colliders

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// </summary>
 public class TurnInputCheck : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Text Text;
     public InputField SpeedInput;
 

@@ -5,7 +5,7 @@ public class UiBackground : MonoBehaviour
 {
     public static UiBackground Instance { get; private set; }
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Canvas Canvas;
     public CanvasGroup CanvasGroup;
 

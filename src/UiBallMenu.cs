@@ -8,7 +8,7 @@ public class UiBallMenu : MonoBehaviour
 {
     public static UiBallMenu Instance { get; private set; }
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Canvas Canvas;
     public Pelrolor.UiAnimatedOpener AnimatedOpener;
     public Transform AllButtonTransform;

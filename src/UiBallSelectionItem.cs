@@ -7,16 +7,16 @@ using UnityEngine.UI;
 
 public class UiBallSelectionItem : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public BallsDataManager.SelectionEnum Category;
     public string BallName;
     public Transform MarkerPositionTransform;
     public Button Button;
 
-    [Header("Optionally editor filled values")]
+    [Header(EditorAttentionHeaders.OptionallyEditorFilledValues)]
     public TextMeshProUGUI LevelText;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public int Index = -1;
     public BallData Data;
     public bool HaveData;

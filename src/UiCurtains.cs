@@ -11,12 +11,12 @@ public class UiCurtains : MonoBehaviour
 {
     public static UiCurtains Instance { get; private set; }
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Image Closer;
     public Image Opener;
     public CanvasGroup CanvasGroup;
 
-    [Header("For watching and editor")]
+    [Header(EditorAttentionHeaders.ForWatchingAndEditor)]
     public float OpenerSlideSpeed = 1f;
     public float CloserSlideSpeed = 1f;
 

@@ -4,7 +4,7 @@ using TMPro;
 
 public class UiFader : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public CanvasGroup CanvasGroup;
 
     public float FadeInTime = 0.25f;

@@ -4,11 +4,11 @@ using TMPro;
 
 public class UiFps : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Text Text;
     public bool StartVisible;
 
-    [Header("Optionally editor filled values")]
+    [Header(EditorAttentionHeaders.OptionallyEditorFilledValues)]
     public Canvas Canvas;
 
     public int Fps { get; private set; }

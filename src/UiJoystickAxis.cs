@@ -6,7 +6,7 @@ using UnityEngine.Assertions;
 /// </summary>
 public class UiJoystickAxis : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public GameObject AxisVisuals;
     public RectTransform LeftMaxZoneTransform;
     public RectTransform LeftActiveZoneTransform;

@@ -9,7 +9,7 @@ public class UiLevel : MonoBehaviour
 {
     public static UiLevel SceneInstance { get; private set; }
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public GameObject MenuRootObject;
     public Pelrolor.UiAnimatedOpener AnimatedMenuOpener;
 

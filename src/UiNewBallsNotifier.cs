@@ -8,7 +8,7 @@ using UnityEngine.Assertions;
 /// </summary>
 public class UiNewBallsNotifier : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public TextMeshProUGUI Text;
     public string OneBallPrefix;
     public string MultipleBallString;

@@ -6,7 +6,7 @@ public class UiSettings : MonoBehaviour
 {
     public static UiSettings Instance { get; private set; }
 
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Animator Animator;
     public AnimationEventHelpers AnimationEvents;
     public Slider VolumeSlider;

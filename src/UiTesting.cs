@@ -7,11 +7,11 @@ using UnityEngine.UI;
 /// </summary>
 public class UiTesting : MonoBehaviour
 {
-    [Header("Editor filled values")]
+    [Header(EditorAttentionHeaders.EditorFilledValues)]
     public Button SwitchButton;
     public GameObject Options;
 
-    [Header("For watching purposes")]
+    [Header(EditorAttentionHeaders.ForWatchingPurposes)]
     public bool IsOpen;
     private bool _IsOpen;
 

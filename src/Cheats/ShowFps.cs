@@ -6,7 +6,7 @@ namespace Cheats
 {
     public class ShowFps : MonoBehaviour
     {
-        [Header("Editor filled values")]
+        [Header(EditorAttentionHeaders.EditorFilledValues)]
         public Text Text;
     
         // Start is called before the first frame update

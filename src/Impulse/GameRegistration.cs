@@ -5,7 +5,7 @@ namespace Impulse
 {
 	public class GameRegistration : MonoBehaviour
 	{
-		[Header("Editor filled values")]
+		[Header(EditorAttentionHeaders.EditorFilledValues)]
 		public ImpulseEvents ImpulseEvents;
 
 		void Start()

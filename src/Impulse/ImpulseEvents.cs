@@ -5,10 +5,10 @@ namespace Impulse
 {
 	public class ImpulseEvents : MonoBehaviour
 	{
-		[Header("Editor filled values")]
+		[Header(EditorAttentionHeaders.EditorFilledValues)]
 		public ImpulseMaterialHelper ImpulseMaterialHelper;
 
-		[Header("For watching and editor")]
+		[Header(EditorAttentionHeaders.ForWatchingAndEditor)]
 		public BallPhysics Ball; // Assigned by other script
 		private BallPhysics _Ball = null;
 
@@ -20,7 +20,7 @@ namespace Impulse
 		public float SizeStartGrowAtSpeed = 4.0f;
 		public float PressureExpandFollowPercentLimit = 0.75f;
 		
-		[Header("For watching purposes")]
+		[Header(EditorAttentionHeaders.ForWatchingPurposes)]
 		public List<Impulse> Impulses = new List<Impulse>();
 		private Impulse PressuredImpulse; // Latest impulse added
 

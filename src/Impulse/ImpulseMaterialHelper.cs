@@ -9,7 +9,7 @@ namespace Impulse
 	[ExecuteInEditMode]
 	public class ImpulseMaterialHelper : MonoBehaviour
 	{
-		[Header("Editor filled values")]
+		[Header(EditorAttentionHeaders.EditorFilledValues)]
 		public Material Material;
 
 		/// <summary>
@@ -17,7 +17,7 @@ namespace Impulse
 		/// </summary>
 		public int PotentialImpulseCount = 50;
 
-		[Header("For watching purposes")]
+		[Header(EditorAttentionHeaders.ForWatchingPurposes)]
 		public Vector4[] Points;
 		public Vector4[] Sizes;
 		private int PointCount = 0;

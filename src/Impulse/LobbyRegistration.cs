@@ -4,7 +4,7 @@ namespace Impulse
 {
 	public class LobbyRegistration : MonoBehaviour
 	{
-		[Header("Editor filled values")]
+		[Header(EditorAttentionHeaders.EditorFilledValues)]
 		public ImpulseEvents ImpulseEvents;
 
 		public void Register(Ball ball)

@@ -11,7 +11,7 @@ namespace Pelrolor
 	[RequireComponent(typeof(Button))]
 	public class ToggleButton : MonoBehaviour
 	{
-		[Header("Optionally editor filled values")]
+		[Header(EditorAttentionHeaders.OptionallyEditorFilledValues)]
 		public Image Image;
 
 		public Sprite OnSprite;

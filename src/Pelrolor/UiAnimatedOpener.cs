@@ -11,7 +11,7 @@ namespace Pelrolor
 		private static string TriggerEnter = "Enter";
 		private static string TriggerExit = "Exit";
 
-		[Header("Editor filled values")]
+		[Header(EditorAttentionHeaders.EditorFilledValues)]
 		public Animator Animator;
 
 		public AnimationEventHelpers AnimationEvents;
