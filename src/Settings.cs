@@ -85,7 +85,8 @@ public static class Settings
     public static JoystickAxisTypeEnum JoystickAxisType = JoystickAxisTypeEnum.Middle;
     public static float InputSensitivity = 1f;
     /// <summary>
-    /// Bounds for InputSensitivity; the shown code does not clamp to them.
+    /// Bounds for InputSensitivity, used as the settings slider's range; nothing here clamps to
+    /// them.
     /// </summary>
     public static float MinInputSensitivity = 0.5f;
     public static float MaxInputSensitivity = 2f;
