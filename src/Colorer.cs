@@ -273,7 +273,7 @@ public class Colorer : MonoBehaviour
     /// </summary>
     void UpdateStartColor(ParticleSystem particleSystem, Color color)
     {
-        ParticleSystem.MainModule main = EmberParticles.main;
+        ParticleSystem.MainModule main = particleSystem.main;
         ParticleSystem.MinMaxGradient minMaxGradient = main.startColor;
 
         Color colorCopy = color;
