@@ -29,11 +29,11 @@ namespace Pelrolor
 
             CheckKeyAndSaltExceptions();
 
-            byte[] Vector;
-            byte[] Key;
-            GetEncryptionInfo(out Vector, out Key);
+            byte[] iv;
+            byte[] key;
+            GetEncryptionInfo(out iv, out key);
 
-            return AesEncryptStringToBytes(original, Key, Vector);
+            return AesEncryptStringToBytes(original, key, iv);
         }
 
         public static string Decrypt(byte[] encrypted)
@@ -43,11 +43,11 @@ namespace Pelrolor
 
             CheckKeyAndSaltExceptions();
 
-            byte[] Vector;
-            byte[] Key;
-            GetEncryptionInfo(out Vector, out Key);
+            byte[] iv;
+            byte[] key;
+            GetEncryptionInfo(out iv, out key);
 
-            return AesDecryptStringFromBytes(encrypted, Key, Vector);
+            return AesDecryptStringFromBytes(encrypted, key, iv);
         }
 
         private static void GetEncryptionInfo(out byte[] iv, out byte[] key)
